@@ -1,0 +1,71 @@
+using System;
+using System.ComponentModel;
+using System.Web;
+using System.Web.SessionState;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+using Microsoft.Ads;
+using Microsoft.AdsWeb.Controls;
+
+namespace Microsoft.AdsWeb
+{
+	/// <summary>
+	/// Summary description for JobTemplateList.
+	/// </summary>
+	public class JobTemplateList : System.Web.UI.Page
+	{
+		protected System.Web.UI.WebControls.Panel div1;
+		protected System.Web.UI.WebControls.DataGrid Grid;
+		private String onselect;
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+			onselect = Request["onselect"];
+
+			JobTemplateCollection templateList = JobTemplateCollection.Load();
+			if (Request["allowNone"]=="1")
+				templateList.Insert(0, new JobTemplate("&lt;none&gt;"));
+
+			Grid.DataSource=templateList;
+			Grid.DataBind();	
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.Grid.ItemDataBound += new System.Web.UI.WebControls.DataGridItemEventHandler(this.Grid_ItemDataBound);
+			this.Load += new System.EventHandler(this.Page_Load);
+
+		}
+		#endregion
+
+		private void Grid_ItemDataBound(object sender, DataGridItemEventArgs e)
+		{
+			ListItemType itemType = e.Item.ItemType;
+
+			if (itemType != ListItemType.Header && itemType != ListItemType.Footer && itemType != ListItemType.Separator)
+			{
+				String name = ((Label)e.Item.Cells[0].Controls[1]).Text;
+				e.Item.Attributes["onclick"] = onselect.Replace("%NAME%",name);
+                e.Item.Attributes.Add("onmouseover","this.style.backgroundColor='#9e9eb9'");
+                e.Item.Attributes.Add("onmouseout","this.style.backgroundColor='#e5e5ec'");	
+			}
+		}
+
+	}
+}
