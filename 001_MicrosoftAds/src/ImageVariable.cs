@@ -132,8 +132,8 @@ namespace Microsoft.Ads
             o["NameSpace"] = "User";
             o["Name"] = name;
             o["Value"] = strValue;
-            // Both branches set LOCALAVAIL. Encrypted values also OR in MASK.
-            o["Attribute"] = (Variable.AttributeValue)(bEncrypted ? (int)ImageVariable.AttributeValue.LOCALAVAIL | (int)ImageVariable.AttributeValue.MASK : (int)ImageVariable.AttributeValue.LOCALAVAIL);
+            // Both branches set ReadWrite. Encrypted values also OR in ReadWriteEncrypted.
+            o["Attribute"] = (Variable.AttributeValue)(bEncrypted ? (int)ImageVariable.AttributeValue.ReadWrite | (int)ImageVariable.AttributeValue.ReadWriteEncrypted : (int)ImageVariable.AttributeValue.ReadWrite);
             o.Put();
             // The instance just written is read back, so the returned object holds the fields as
             // stored.

@@ -94,7 +94,7 @@ namespace Microsoft.AdsWeb
 					throw( new Exception("Invalid job template " + jobTemplateName) );
 				}
 
-				long jobId = jobTemplate.Execute( deviceName, JobTemplate.TargetTypeValue.Device );
+				long jobId = jobTemplate.Execute( deviceName, JobTemplate.TargetTypeValue.Devices );
 
 				_error += "<img src='images\\\\device_small.gif'> - <a href='JobDetail.aspx?id=" + jobId.ToString() + "' target='main_frame'>Job "       + jobId.ToString()+ "</a> started.<BR>";
 			}

@@ -81,7 +81,7 @@ namespace Microsoft.AdsWeb
 							// if a child job is at step 4, update the adsweb cache.
 							foreach( Job cj in j.Children )
 							{
-								if( cj.State == Job.JobState.CleaningUp )
+								if( cj.State == Job.JobState.Complete )
 								{
 									cj.UpdateAdsWebCache();
 									break;

@@ -142,7 +142,7 @@ namespace Microsoft.AdsWeb
 					
 					try
 					{
-						intJobID = t.Execute(name, JobTemplate.TargetTypeValue.Device);
+						intJobID = t.Execute(name, JobTemplate.TargetTypeValue.Devices);
 						this.AddDevice("images\\device_small.gif", name, " - <a target='_blank' href='JobDetail.aspx?id=" + intJobID.ToString() + "'>Job " + intJobID.ToString() + "</a> started.");
 						intOK++;
 					}
@@ -162,7 +162,7 @@ namespace Microsoft.AdsWeb
 					
 					try
 					{
-						intSetJobID = t.Execute(name, JobTemplate.TargetTypeValue.Set);
+						intSetJobID = t.Execute(name, JobTemplate.TargetTypeValue.Sets);
 						this.AddDevice("images\\set_small.gif", name, " - <a target='_blank' href='JobDetail.aspx?id=" + intSetJobID.ToString() + "'>Job " + intSetJobID.ToString() + "</a> started.");
 						intOK++;
 					}

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 
 using Microsoft.Ads;
 using Microsoft.AdsWeb.Controls;
-using Microsoft.AdsWeb.HelperClasses;
 
 namespace Microsoft.AdsWeb
 {
@@ -127,8 +126,8 @@ namespace Microsoft.AdsWeb
 			if ( Job.Children.Count == 0 )
 			{
 				pnlTaskDetails.Visible = false;
-				_stdOut = _job.GetOutput(Job.OutputType.StdOut);
-				_stdErr = _job.GetOutput(Job.OutputType.StdErr);
+				_stdOut = _job.GetOutput(Job.OutputType.StandardOut);
+				_stdErr = _job.GetOutput(Job.OutputType.StandardError);
 
                 if (_stdOut == null || _stdOut == "")
                 {

@@ -63,8 +63,8 @@ namespace Microsoft.AdsWeb
 				_stdOut = "Please select a child job above to show its output.";
 				return;
 			}
-			_stdOut = _job.GetOutput(Job.OutputType.StdOut);
-			_stdErr = _job.GetOutput(Job.OutputType.StdErr);
+			_stdOut = _job.GetOutput(Job.OutputType.StandardOut);
+			_stdErr = _job.GetOutput(Job.OutputType.StandardError);
 
             if (_stdOut == null || _stdOut == "")
             {

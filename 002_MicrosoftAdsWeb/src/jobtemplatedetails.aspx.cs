@@ -79,14 +79,14 @@ namespace Microsoft.AdsWeb
 					rdNone.Checked=true;
 					switch (_template.TargetType)
 					{
-						case JobTemplate.TargetTypeValue.None:
+						case JobTemplate.TargetTypeValue.Undefined:
 							rdNone.Checked=true;
 							break;
-						case JobTemplate.TargetTypeValue.Set:
+						case JobTemplate.TargetTypeValue.Sets:
 							rdSet.Checked=true;
 							txtSetName.Text=_template.TargetName;
 							break;
-						case JobTemplate.TargetTypeValue.Device:
+						case JobTemplate.TargetTypeValue.Devices:
 							rdDevice.Checked=true;
 							txtDeviceName.Text=_template.TargetName;
 							break;
@@ -155,17 +155,17 @@ namespace Microsoft.AdsWeb
 
 				if (rdNone.Checked)
 				{
-					_template.TargetType = Microsoft.Ads.JobTemplate.TargetTypeValue.None;
+					_template.TargetType = Microsoft.Ads.JobTemplate.TargetTypeValue.Undefined;
 					_template.TargetName = null;
 				}
 				else if (rdDevice.Checked)
 				{
-					_template.TargetType = Microsoft.Ads.JobTemplate.TargetTypeValue.Device;
+					_template.TargetType = Microsoft.Ads.JobTemplate.TargetTypeValue.Devices;
 					_template.TargetName = txtDeviceName.Text;
 				}
 				else if (rdSet.Checked)
 				{
-					_template.TargetType = Microsoft.Ads.JobTemplate.TargetTypeValue.Set;
+					_template.TargetType = Microsoft.Ads.JobTemplate.TargetTypeValue.Sets;
 					_template.TargetName = txtSetName.Text;
 				}
 				_template.SetInfo();

@@ -136,7 +136,7 @@ namespace Microsoft.AdsWeb.Controls
 
 			// Full control is shown only when the access mask equals All exactly, not when it
 			// merely contains it.
-			if(accessType == AdsAccessType.All)
+			if(accessType == AdsAccessType.ADS_ALL_ACCESS)
 			{
 				CheckBox chkFullControl = (CheckBox)e.Item.FindControl("chkFullControl");
 				chkFullControl.Checked = true;
@@ -151,7 +151,7 @@ namespace Microsoft.AdsWeb.Controls
 			// must sit directly in a cell.
 			DataGridItem item1 = (DataGridItem)(((TableCell)box1.Parent).Parent);
 			index = item1.ItemIndex;
-			SetAce(index, AdsAccessType.Read , box1.Checked);
+			SetAce(index, AdsAccessType.ADS_READ , box1.Checked);
 		}
 
 
@@ -161,7 +161,7 @@ namespace Microsoft.AdsWeb.Controls
 			CheckBox box1 = (CheckBox)sender;
 			DataGridItem item1 = (DataGridItem)(((TableCell)box1.Parent).Parent);
 			index = item1.ItemIndex;
-			SetAce(index, AdsAccessType.Read | AdsAccessType.Execute, box1.Checked);
+			SetAce(index, AdsAccessType.ADS_READ | AdsAccessType.ADS_EXECUTE, box1.Checked);
 		}
 
 
@@ -171,7 +171,7 @@ namespace Microsoft.AdsWeb.Controls
 			CheckBox box1 = (CheckBox)sender;
 			DataGridItem item1 = (DataGridItem)(((TableCell)box1.Parent).Parent);
 			index = item1.ItemIndex;
-			SetAce(index, AdsAccessType.All, box1.Checked);
+			SetAce(index, AdsAccessType.ADS_ALL_ACCESS, box1.Checked);
 
 		}
 
@@ -206,7 +206,7 @@ namespace Microsoft.AdsWeb.Controls
 					}
 				}
 
-				AceAccessAllowed ace1 = new AceAccessAllowed(pSid, (AccessType)AdsAccessType.Read);
+				AceAccessAllowed ace1 = new AceAccessAllowed(pSid, (AccessType)AdsAccessType.ADS_READ);
 				Dacl.AddAce(ace1);
 				DataBind();
 			}

@@ -246,11 +246,11 @@ namespace Microsoft.AdsWeb.Controls
 				Job job = Job.GetJob(uiJobID);
 				// A target of any other kind leaves the request on the current page with no event
 				// raised.
-				if(job.TargetType == Job.TargetTypeEnum.KindDevice)
+				if(job.TargetType == Job.TargetTypeEnum.Device)
 				{
 					Response.Redirect("DeviceDetails.aspx?device=" + job.TargetName);
 				}
-				else if(job.TargetType == Job.TargetTypeEnum.KindSet)
+				else if(job.TargetType == Job.TargetTypeEnum.Set)
 				{
 					Response.Redirect("SetDetails.aspx?set=" + job.TargetName);
 				}				
@@ -290,8 +290,8 @@ namespace Microsoft.AdsWeb.Controls
 				folder.Controls.Add(img);
 			}
 
-			// Jobs in states before Pending have their start time blanked.
-			if(job.State < Job.JobStateEnum.Pending)
+			// Jobs in states before Running have their start time blanked.
+			if(job.State < Job.JobState.Running)
 			{
 				Label time = (Label)e.Item.FindControl("lblStartTime");
 				if(time != null)
