@@ -534,7 +534,8 @@ namespace Microsoft.Ads
         {
 
             TimeSpan durationTime = this.EndTime.Subtract(this.StartTime);
-            double[] durations = new double[this.Children.Count];
+            // A job without children (a device job) records its own duration.
+            double[] durations = (this.Children.Count == 0) ? new double[] { Math.Max(0, durationTime.TotalSeconds) } : new double[this.Children.Count];
 
             // Add the job time occupied per device:
             for (int i = 0; i < this.Children.Count; i++)
