@@ -81,8 +81,10 @@ namespace Microsoft.AdsWeb
 			foreach(Job j in jobs)
 			{
 				if( !j.IsRunning() )
+				{
 					j.Delete();
-				count++;
+					count++;
+				}
 				if(DateTime.Now > deadline)
 				{
 					break;

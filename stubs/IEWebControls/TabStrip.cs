@@ -1,8 +1,10 @@
 // Stand-in for the IE Web Controls' TabStrip and MultiPage (Microsoft.Web.UI.WebControls),
-// which no package registry serves. A tab click posts back and selects that tab and the page of
-// the MultiPage named by TargetID; the selected index lives in ViewState.
+// which no package registry serves. A tab click selects that tab and shows the page of the
+// MultiPage named by TargetID in the browser; the selected index comes back with the next postback
+// (a hidden field) and lives in ViewState.
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -26,7 +28,7 @@ namespace Microsoft.Web.UI.WebControls
 	/// A row of tabs; its children are Tab controls.
 	/// </summary>
 	[ParseChildren(false)]
-	public class TabStrip : WebControl, IPostBackEventHandler
+	public class TabStrip : WebControl, IPostBackDataHandler
 	{
 		public TabStrip() : base(HtmlTextWriterTag.Table)
 		{
@@ -70,9 +72,16 @@ namespace Microsoft.Web.UI.WebControls
 			}
 		}
 
-		public void RaisePostBackEvent(string eventArgument)
+		public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
 		{
-			SelectedIndex = Convert.ToInt32(eventArgument);
+			int index;
+			if (int.TryParse(postCollection[postDataKey], out index))
+				SelectedIndex = index;
+			return false;
+		}
+
+		public void RaisePostDataChangedEvent()
+		{
 		}
 
 		protected override void OnPreRender(EventArgs e)
@@ -85,18 +94,26 @@ namespace Microsoft.Web.UI.WebControls
 
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
+			MultiPage target = Target;
+			string pages = target == null ? "" : target.ClientID;
 			writer.Write("<tr>");
 			ArrayList tabs = Tabs;
 			for (int i = 0; i < tabs.Count; i++)
 			{
-				string text = System.Web.HttpUtility.HtmlEncode(((Tab)tabs[i]).Text);
-				if (i == SelectedIndex)
-					writer.Write("<td class=\"tab_selected\" style=\"border:1px solid #808080;border-bottom:none;font-weight:bold;padding:2px 8px\">" + text + "</td>");
-				else
-					writer.Write("<td class=\"tab\" style=\"border:1px solid #c0c0c0;padding:2px 8px\"><a href=\"" +
-						Page.ClientScript.GetPostBackClientHyperlink(this, i.ToString()) + "\">" + text + "</a></td>");
+				writer.Write("<td id=\"" + ClientID + "_" + i + "\" style=\"border:1px solid #808080;padding:2px 8px;cursor:pointer;font-weight:" +
+					(i == SelectedIndex ? "bold" : "normal") + "\" onclick=\"TabStrip_select('" + ClientID + "', '" + pages + "', " + i + ", " + tabs.Count + ");\">" +
+					System.Web.HttpUtility.HtmlEncode(((Tab)tabs[i]).Text) + "</td>");
 			}
 			writer.Write("</tr>");
+		}
+
+		protected override void Render(HtmlTextWriter writer)
+		{
+			writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" id=\"" + ClientID + "_index\" value=\"" + SelectedIndex + "\">");
+			writer.Write("<script>function TabStrip_select(strip, pages, index, count) { document.getElementById(strip + '_index').value = index; " +
+				"for (var i = 0; i < count; i++) { document.getElementById(strip + '_' + i).style.fontWeight = i == index ? 'bold' : 'normal'; " +
+				"var p = document.getElementById(pages + '_' + i); if (p) p.style.display = i == index ? '' : 'none'; } }</script>");
+			base.Render(writer);
 		}
 	}
 
@@ -108,7 +125,7 @@ namespace Microsoft.Web.UI.WebControls
 	}
 
 	/// <summary>
-	/// Holds PageView children and renders the selected one.
+	/// Holds PageView children; all are rendered, only the selected one shown.
 	/// </summary>
 	[ParseChildren(false)]
 	public class MultiPage : Control
@@ -126,8 +143,9 @@ namespace Microsoft.Web.UI.WebControls
 			{
 				if (c is PageView)
 				{
-					if (i == SelectedIndex)
-						c.RenderControl(writer);
+					writer.Write("<div id=\"" + ClientID + "_" + i + "\"" + (i == SelectedIndex ? "" : " style=\"display:none\"") + ">");
+					c.RenderControl(writer);
+					writer.Write("</div>");
 					i++;
 				}
 			}
