@@ -78,7 +78,7 @@ function postTo(url, fields) {
 function onAddToSet(gridId, set) {
 	var devices = selectedDevices(gridId);
 	if (devices != "")
-		postTo("SetDeviceList.aspx?set=" + set, { "__EVENTTARGET": "", "addDevices": devices });
+		postTo("SetDeviceList.aspx?set=" + set, { "__EVENTTARGET": "", "btnAddDevices": "", "addDevices": devices });
 }
 
 function onProperties(gridId) {
@@ -103,7 +103,7 @@ function onRemoveDevice(gridId) { return confirmDevices(gridId, "Remove the sele
 // SetDeviceList: SelectDeviceDialog's OK hands the names back here.
 function addDevicesToSet(names) {
 	document.getElementById("addDevices").value = names;
-	document.forms[0].submit();
+	document.getElementById("btnAddDevices").click();
 }
 
 function showCreateDeviceDialog(name) { mainFrame().location.href = "DeviceDetails.aspx?new=1"; }

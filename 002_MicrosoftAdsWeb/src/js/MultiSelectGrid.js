@@ -1,7 +1,11 @@
 // Row selection for the grids that Utils.InitMultiSelectGrid sets up: a click checks a row's
 // chkBox, a right-click shows the grid's popup menu.
 
-function Grid_table(gridId) { return document.getElementById(gridId.replace(/[$:]/g, "_")); }
+// gridId is the grid's UniqueID, or that of the DevicesListControl holding it.
+function Grid_table(gridId) {
+	var id = gridId.replace(/[$:]/g, "_");
+	return document.getElementById(id) || document.getElementById(id + "_DeviceGrid");
+}
 
 function Grid_rowBox(row) {
 	var boxes = row.getElementsByTagName("input");
