@@ -78,15 +78,28 @@ namespace AdsWeb.Tests
 			return Read(Http.GetAsync(url).Result);
 		}
 
-		// Posts the current page's form back as a browser would: its hidden fields, then the given
-		// name/value pairs.
+		// Posts the current page's form back as a browser would (hidden and text fields, checked
+		// boxes, selected options), with the given name/value pairs changed; a null value leaves
+		// the field out.
 		protected string PostBack(params string[] fields)
 		{
 			Dictionary<string, string> form = new Dictionary<string, string>();
-			foreach (Match m in Regex.Matches(Page, @"<input[^>]*type=""hidden""[^>]*>", RegexOptions.IgnoreCase))
-				form[Attr(m.Value, "name")] = Attr(m.Value, "value");
+			foreach (Match m in Regex.Matches(Page, @"<input[^>]*>", RegexOptions.IgnoreCase))
+			{
+				string type = Attr(m.Value, "type").ToLower();
+				if (type == "hidden" || type == "text" || ((type == "checkbox" || type == "radio") && m.Value.Contains("checked")))
+					form[Attr(m.Value, "name")] = type == "checkbox" || type == "radio" ? (Attr(m.Value, "value") == "" ? "on" : Attr(m.Value, "value")) : Attr(m.Value, "value");
+			}
+			foreach (Match m in Regex.Matches(Page, @"<select[^>]*>.*?</select>", RegexOptions.Singleline))
+			{
+				Match o = Regex.Match(m.Value, @"<option[^>]*selected[^>]*>");
+				form[Attr(m.Value, "name")] = Attr(o.Success ? o.Value : Regex.Match(m.Value, "<option[^>]*>").Value, "value");
+			}
 			for (int i = 0; i < fields.Length; i += 2)
-				form[fields[i]] = fields[i + 1];
+				if (fields[i + 1] == null)
+					form.Remove(fields[i]);
+				else
+					form[fields[i]] = fields[i + 1];
 			string action = WebUtility.HtmlDecode(Regex.Match(Page, @"<form[^>]*action=""([^""]*)""").Groups[1].Value);
 			return Read(Http.PostAsync(new Uri(PageUrl, action), new FormUrlEncodedContent(form)).Result);
 		}

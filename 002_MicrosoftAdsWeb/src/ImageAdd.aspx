@@ -1,0 +1,18 @@
+<%@ Page language="c#" AutoEventWireup="false" Inherits="Microsoft.AdsWeb.ImageAdd" %>
+<%@ Register TagPrefix="ads" TagName="Header" Src="Controls/Header.ascx" %>
+<html>
+<head><title>Add Image</title></head>
+<body>
+	<form id="Form1" method="post" runat="server">
+		<ads:Header id="Header1" runat="server" PageName="Add Image" />
+		<table>
+			<tr><td>Name</td><td><asp:TextBox id="txtName" runat="server" />
+				<asp:RequiredFieldValidator id="RequiredFieldValidator1" runat="server" ControlToValidate="txtName" ErrorMessage="A name is required." ForeColor="Red" /></td></tr>
+			<tr><td>Description</td><td><asp:TextBox id="txtDescription" runat="server" Columns="50" /></td></tr>
+			<tr><td>Source path</td><td><asp:TextBox id="txtSourcePath" runat="server" Columns="50" /></td></tr>
+		</table>
+		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" />
+		<asp:CustomValidator id="CustomValidator1" runat="server" Display="Dynamic" EnableClientScript="False" ForeColor="Red" />
+	</form>
+</body>
+</html>

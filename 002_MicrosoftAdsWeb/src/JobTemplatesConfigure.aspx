@@ -1,0 +1,19 @@
+<%@ Page language="c#" AutoEventWireup="false" Inherits="Microsoft.AdsWeb.JobTemplatesConfigure" %>
+<%@ Register TagPrefix="ads" TagName="Header" Src="Controls/Header.ascx" %>
+<html>
+<head><title>Job Templates</title><script src="js/AdsWeb.js"></script></head>
+<body>
+	<form id="Form1" method="post" runat="server">
+		<ads:Header id="Header1" runat="server" PageName="Job Templates" />
+		<asp:DataGrid id="TemplateGrid" runat="server" AutoGenerateColumns="False" CellPadding="2" BackColor="#e5e5ec">
+			<HeaderStyle Font-Bold="True" BackColor="#c0c0d0" />
+			<Columns>
+				<asp:ButtonColumn CommandName="Delete" Text="Delete" />
+				<asp:HyperLinkColumn DataTextField="Name" DataNavigateUrlField="Name" DataNavigateUrlFormatString="JobTemplateDetails.aspx?jobtemplate={0}" HeaderText="Name" />
+				<asp:BoundColumn DataField="Description" HeaderText="Description" />
+				<asp:BoundColumn DataField="Command" HeaderText="Command" />
+			</Columns>
+		</asp:DataGrid>
+	</form>
+</body>
+</html>
