@@ -1,4 +1,4 @@
-<%@ Page language="c#" AutoEventWireup="false" Inherits="Microsoft.AdsWeb.DeviceDetails" %>
+<%@ Page language="c#" AutoEventWireup="false" ClientTarget="uplevel" Inherits="Microsoft.AdsWeb.DeviceDetails" %>
 <%@ Register TagPrefix="ads" TagName="Header" Src="Controls/Header.ascx" %>
 <%@ Register TagPrefix="ads" TagName="Variables" Src="Controls/VariablesControl.ascx" %>
 <%@ Register TagPrefix="ads" TagName="PopupList" Src="Controls/PopupList.ascx" %>
@@ -28,7 +28,8 @@ function setJobTemplate(name) {
 			<tr><td>Last discovery</td><td><%= Device.LastDiscoveryTime.Ticks == 0 ? "" : Device.LastDiscoveryTime.ToString() %></td></tr>
 			<% } %>
 		</table>
-		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" />
+		<%-- Mono's WebForm.js posts back even when client validation fails: the click is stopped here. --%>
+		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" OnClientClick="if (!Page_ClientValidate(&#39;&#39;)) return false;" />
 		<asp:CustomValidator id="CustomValidator1" runat="server" Display="Dynamic" EnableClientScript="False" ForeColor="Red" />
 		<asp:Panel id="pnlVariables" runat="server">
 			<h3>User variables</h3>

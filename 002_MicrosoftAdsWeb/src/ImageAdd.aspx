@@ -1,4 +1,4 @@
-<%@ Page language="c#" AutoEventWireup="false" Inherits="Microsoft.AdsWeb.ImageAdd" %>
+<%@ Page language="c#" AutoEventWireup="false" ClientTarget="uplevel" Inherits="Microsoft.AdsWeb.ImageAdd" %>
 <%@ Register TagPrefix="ads" TagName="Header" Src="Controls/Header.ascx" %>
 <html>
 <head><title>Add Image</title></head>
@@ -11,7 +11,8 @@
 			<tr><td>Description</td><td><asp:TextBox id="txtDescription" runat="server" Columns="50" /></td></tr>
 			<tr><td>Source path</td><td><asp:TextBox id="txtSourcePath" runat="server" Columns="50" /></td></tr>
 		</table>
-		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" />
+		<%-- Mono's WebForm.js posts back even when client validation fails: the click is stopped here. --%>
+		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" OnClientClick="if (!Page_ClientValidate(&#39;&#39;)) return false;" />
 		<asp:CustomValidator id="CustomValidator1" runat="server" Display="Dynamic" EnableClientScript="False" ForeColor="Red" />
 	</form>
 </body>

@@ -1,4 +1,4 @@
-<%@ Page language="c#" AutoEventWireup="false" Inherits="Microsoft.AdsWeb.JobTemplateDetails" %>
+<%@ Page language="c#" AutoEventWireup="false" ClientTarget="uplevel" Inherits="Microsoft.AdsWeb.JobTemplateDetails" %>
 <%@ Register TagPrefix="ads" TagName="Header" Src="Controls/Header.ascx" %>
 <%@ Register TagPrefix="ads" TagName="ACL" Src="Controls/ACLControl.ascx" %>
 <html>
@@ -19,7 +19,8 @@
 				<asp:RadioButton id="rdDevice" runat="server" GroupName="target" Text="Device" /> <asp:TextBox id="txtDeviceName" runat="server" /><br>
 				<asp:RadioButton id="rdSet" runat="server" GroupName="target" Text="Set" /> <asp:TextBox id="txtSetName" runat="server" /></td></tr>
 		</table>
-		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" />
+		<%-- Mono's WebForm.js posts back even when client validation fails: the click is stopped here. --%>
+		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" OnClientClick="if (!Page_ClientValidate(&#39;&#39;)) return false;" />
 		<asp:LinkButton id="btnDelete" runat="server" Visible="False" CausesValidation="False">Delete</asp:LinkButton>
 		<asp:CustomValidator id="CustomValidator1" runat="server" Display="Dynamic" EnableClientScript="False" ForeColor="Red" />
 		<asp:Panel id="pnlSecurity" runat="server">

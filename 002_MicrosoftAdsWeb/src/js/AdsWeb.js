@@ -8,7 +8,7 @@ function menu_onmouseover(item) { item.style.backgroundColor = "#c0c0d8"; }
 function menu_onmouseout(item) { item.style.backgroundColor = ""; }
 
 function menu_onclick(item, link, target) {
-	Grid_hidePopMenu();
+	if (window.Grid_hidePopMenu) Grid_hidePopMenu();
 	if (link == null || link == "")
 		return;
 	if (link.indexOf("javascript:") == 0) {
@@ -119,7 +119,8 @@ function writeLine(html, color) {
 function showMessage(text) { writeLine(text.replace(/</g, "&lt;")); }
 function showStatus(name, control, state) { writeLine(name + ": " + (control == "True" ? "managed" : "not managed") + ", " + state); }
 function showError(html) { writeLine(html, "red"); }
-function runCommand(command) { writeLine("Run this command: <code></code>"); document.getElementById("messages").lastChild.lastChild.textContent = command; }
+// A client command is shown for the user to copy and run; the page goes on once it is closed.
+function runCommand(command) { showMessage("Run this command: " + command); prompt("Run this command:", command); }
 
 // ---- Sets ----
 function onSetNameChange(name) {
