@@ -129,7 +129,7 @@ namespace AdsWeb.Tests
 			string page = PostBack("VariablesControl1$txtName", "pin", "VariablesControl1$txtValue", "1234", "VariablesControl1$chkEncrypted", "on", "VariablesControl1$btnAddVariable.x", "1", "VariablesControl1$btnAddVariable.y", "1");
 			Assert.Contains("lblValue\">********<", page);
 			Assert.Equal("1234", Device.GetDevice("PC-10").Variables["pin"].RawValue);
-			PostBack("__EVENTTARGET", Regex.Match(Page, @"__doPostBack\(&#39;(VariablesControl1\$VariableGrid\$ctl\d+\$btnDelete)").Groups[1].Value);
+			PostBack("__EVENTTARGET", Regex.Match(Page, @"VariablesControl1\$VariableGrid\$ctl\d+\$btnDelete").Value);
 			Assert.Equal(0, Device.GetDevice("PC-10").Variables.Count);
 		}
 
