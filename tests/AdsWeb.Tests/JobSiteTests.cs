@@ -59,6 +59,21 @@ namespace AdsWeb.Tests
 		}
 
 		[Fact]
+		public void RowsOpenTheJobAndItsTarget()
+		{
+			Get("JobDetail.aspx?id=3");
+			Assert.Contains("<td id=\"jobState\">Complete</td>", PostBack("__EVENTTARGET", "JobListControl1$JobGrid$ctl02$lblName"));
+			Assert.EndsWith("JobDetail.aspx?id=5", PageUrl.ToString());
+			Get("JobDetail.aspx?id=3");
+			PostBack("__EVENTTARGET", "JobListControl1$JobGrid$ctl01$lnkTarget");
+			Assert.EndsWith("DeviceDetails.aspx?device=PC-01", PageUrl.ToString());
+			Get("JobList.aspx");
+			PostBack("txtDescription", "Patch", "btnFind.x", "1", "btnFind.y", "1");
+			PostBack("__EVENTTARGET", "JobListControl$JobGrid$ctl03$lnkTarget");
+			Assert.EndsWith("SetDetails.aspx?set=Lab", PageUrl.ToString());
+		}
+
+		[Fact]
 		public void FailedJobShowsItsErrorTab()
 		{
 			string page = Get("JobDetail.aspx?id=2");
