@@ -21,10 +21,7 @@ namespace AdsWeb.Tests
 
 		static string Listed(string page)
 		{
-			List<string> names = new List<string>();
-			foreach (Match m in Regex.Matches(page, @"lblName"">([^<]*)<"))
-				names.Add(m.Groups[1].Value);
-			return string.Join(",", names);
+			return Listed(page, @"lblName"">([^<]*)<");
 		}
 
 		[Fact]

@@ -13,10 +13,7 @@ namespace AdsWeb.Tests
 		// The job IDs that a JobListControl lists, in order.
 		static string JobIds(string page)
 		{
-			List<string> ids = new List<string>();
-			foreach (Match m in Regex.Matches(page, @"lblName""[^>]*>(\d+)</a>"))
-				ids.Add(m.Groups[1].Value);
-			return string.Join(",", ids);
+			return Listed(page, @"lblName""[^>]*>(\d+)</a>");
 		}
 
 		[Fact]

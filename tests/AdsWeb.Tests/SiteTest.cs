@@ -112,6 +112,15 @@ namespace AdsWeb.Tests
 			return Page;
 		}
 
+		// Group 1 of each match of the pattern in the page, comma-separated: the names or IDs a grid lists.
+		protected static string Listed(string page, string pattern)
+		{
+			List<string> found = new List<string>();
+			foreach (Match m in Regex.Matches(page, pattern))
+				found.Add(m.Groups[1].Value);
+			return string.Join(",", found);
+		}
+
 		protected static string Attr(string tag, string name)
 		{
 			Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"", RegexOptions.IgnoreCase);
