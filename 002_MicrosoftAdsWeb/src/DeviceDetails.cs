@@ -92,9 +92,9 @@ namespace Microsoft.AdsWeb
 
 		private void btnSave_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
+			bool created = false;
 			try
 			{
-				bool created = false;
 				if( _device == null )
 				{
 					_device = Device.Create( txtName.Text, txtDescription.Text );
@@ -110,20 +110,17 @@ namespace Microsoft.AdsWeb
 					_device.SetAdminIPAddr( txtAdminIPAddr.Text );
 				}
 				_device.SetHWAddr( DeviceHWAddr.TypeValue.AdminMAC, txtAdminMAC.Text );
-
-				if( created )
-				{
-					Response.Redirect( "DeviceDetails.aspx?device=" + HttpUtility.UrlEncode(_device.Name) );
-				}
-			}
-			catch( System.Threading.ThreadAbortException )
-			{
-				throw;
 			}
 			catch( Exception ex )
 			{
 				CustomValidator1.ErrorMessage = ex.Message + "<BR>";
 				CustomValidator1.IsValid = false;
+				return;
+			}
+
+			if( created )
+			{
+				Response.Redirect( "DeviceDetails.aspx?device=" + HttpUtility.UrlEncode(_device.Name) );
 			}
 		}
 	}

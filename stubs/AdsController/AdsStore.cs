@@ -204,22 +204,11 @@ namespace System.Management
 			ulong id = 0;
 			foreach (XmlElement j in doc.DocumentElement.SelectNodes("Jobs"))
 			{
-				Dictionary<string, object> v = JobValues(j);
+				Dictionary<string, object> v = Values(j);
 				if ((uint)v["State"] == Running && (uint)v["TargetType"] == TargetDevice && Same(v["TargetName"], device))
 					id = Math.Max(id, (ulong)v["JobID"]);
 			}
 			return id;
-		}
-
-		private static Dictionary<string, object> JobValues(XmlElement j)
-		{
-			Dictionary<string, object> v = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-			foreach (string p in new string[] { "JobID:u64", "ParentJobID:u64", "State:u32", "TargetType:u32", "TargetName:s" })
-			{
-				string[] nt = p.Split(':');
-				v[nt[0]] = Convert(nt[1], Attr(j, nt[0])) ?? Convert(nt[1], "0");
-			}
-			return v;
 		}
 
 		private static bool Same(object a, object b)
@@ -262,7 +251,7 @@ namespace System.Management
 		/// <summary>
 		/// Parses Class or Class.Key='v',Key2=n; the keys are null for a class path.
 		/// </summary>
-		internal static string ParsePath(string path, out Dictionary<string, string> keys)
+		internal static string ParsePath(string path, out Dictionary<string, object> keys)
 		{
 			keys = null;
 			int colon = path.LastIndexOf(':');
@@ -271,7 +260,7 @@ namespace System.Management
 			int dot = path.IndexOf('.');
 			if (dot < 0)
 				return path.Trim();
-			keys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+			keys = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 			string rest = path.Substring(dot + 1);
 			int at = 0;
 			while (at < rest.Length)
@@ -304,17 +293,22 @@ namespace System.Management
 		private static XmlElement Find(XmlDocument doc, string className, IDictionary<string, object> keys)
 		{
 			ClassDef def = Def(className);
-			foreach (XmlElement e in doc.DocumentElement.ChildNodes.OfType(def, className))
+			foreach (XmlElement e in Instances(doc, className))
 				if (Matches(e, def, keys))
 					return e;
 			return null;
 		}
 
-		private static IEnumerable<XmlElement> OfType(this XmlNodeList nodes, ClassDef def, string className)
+		private static IEnumerable<XmlElement> Instances(XmlDocument doc, string className)
 		{
-			foreach (XmlNode n in nodes)
+			foreach (XmlNode n in doc.DocumentElement.ChildNodes)
 				if (n is XmlElement && string.Compare(n.Name, className, true) == 0)
 					yield return (XmlElement)n;
+		}
+
+		private static Dictionary<string, object> NameKey(object name)
+		{
+			return new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Name", name } };
 		}
 
 		private static XmlElement Need(XmlDocument doc, string className, IDictionary<string, object> keys)
@@ -325,12 +319,9 @@ namespace System.Management
 			return e;
 		}
 
-		internal static Dictionary<string, object> Get(string className, Dictionary<string, string> keys)
+		internal static Dictionary<string, object> Get(string className, Dictionary<string, object> keys)
 		{
-			Dictionary<string, object> k = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-			foreach (KeyValuePair<string, string> p in keys)
-				k[p.Key] = p.Value;
-			return Read(doc => Values(Need(doc, className, k)));
+			return Read(doc => Values(Need(doc, className, keys)));
 		}
 
 		internal static Dictionary<string, object> Put(string className, Dictionary<string, object> values)
@@ -379,12 +370,12 @@ namespace System.Management
 		{
 			foreach (XmlElement j in doc.DocumentElement.SelectNodes("Jobs"))
 			{
-				Dictionary<string, object> v = JobValues(j);
+				Dictionary<string, object> v = Values(j);
 				if ((ulong)v["ParentJobID"] == id && (ulong)v["JobID"] != id)
 					DeleteJob(doc, (ulong)v["JobID"]);
 			}
 			foreach (XmlElement j in doc.DocumentElement.SelectNodes("Jobs"))
-				if ((ulong)JobValues(j)["JobID"] == id)
+				if ((ulong)Values(j)["JobID"] == id)
 					j.ParentNode.RemoveChild(j);
 		}
 
@@ -515,7 +506,7 @@ namespace System.Management
 			return Read(doc =>
 			{
 				List<ManagementObject> result = new List<ManagementObject>();
-				foreach (XmlElement e in doc.DocumentElement.ChildNodes.OfType(def, className))
+				foreach (XmlElement e in Instances(doc, className))
 				{
 					Dictionary<string, object> values = Values(e);
 					if (conditions.TrueForAll(c => Test(c, def, values)))
@@ -529,11 +520,6 @@ namespace System.Management
 
 		#region Methods
 
-		private static object In(ManagementBaseObject inParams, string name)
-		{
-			return inParams[name];
-		}
-
 		private static ManagementBaseObject Out(string name, object value)
 		{
 			ManagementBaseObject o = new ManagementBaseObject();
@@ -545,33 +531,31 @@ namespace System.Management
 
 		internal static ManagementBaseObject Invoke(string className, Dictionary<string, object> values, string method, ManagementBaseObject inParams)
 		{
-			string call = Def(className) == null ? null : (className + "." + method).ToLowerInvariant();
+			Def(className);
+			string call = (className + "." + method).ToLowerInvariant();
 			return Change(doc =>
 			{
 				XmlElement e = values == null ? null : Need(doc, className, values);
 				switch (call)
 				{
 					case "devices.manage":
-						e.SetAttribute("Control", System.Convert.ToUInt32(In(inParams, "ControlFlag")) != 0 ? "true" : "false");
+						e.SetAttribute("Control", System.Convert.ToUInt32(inParams["ControlFlag"]) != 0 ? "true" : "false");
 						return Out(null, null);
 					case "devices.setadminipaddr":
-						e.SetAttribute("AdminIPAddr", (string)In(inParams, "IPAddr"));
+						e.SetAttribute("AdminIPAddr", (string)inParams["IPAddr"]);
 						return Out(null, null);
 					case "devices.execute":
 					case "sets.execute":
-						return Out("ReturnValue", NewJob(doc, e, (string)In(inParams, "Description"), (string)In(inParams, "Command"),
-							(string)In(inParams, "Parameters"), In(inParams, "Delivery"), In(inParams, "JobWillReboot")));
+						return Out("ReturnValue", NewJob(doc, e, (string)inParams["Description"], (string)inParams["Command"],
+							(string)inParams["Parameters"], inParams["Delivery"], inParams["JobWillReboot"]));
 					case "jobtemplates.execute":
 						return Out("ReturnValue", ExecuteTemplate(doc, e, inParams));
 					case "sets.adddevice":
 					case "sets.removedevice":
 						{
-							Dictionary<string, string> k;
-							string cls = ParsePath((string)In(inParams, "Device"), out k);
-							Dictionary<string, object> dk = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-							foreach (KeyValuePair<string, string> p in k)
-								dk[p.Key] = p.Value;
-							string device = Attr(Need(doc, cls, dk), "Name");
+							Dictionary<string, object> k;
+							string cls = ParsePath((string)inParams["Device"], out k);
+							string device = Attr(Need(doc, cls, k), "Name");
 							XmlElement member = null;
 							foreach (XmlElement m in e.SelectNodes("Member"))
 								if (Same(m.InnerText, device))
@@ -584,9 +568,8 @@ namespace System.Management
 						}
 					case "sets.rename":
 						{
-							string name = (string)In(inParams, "SetName");
-							Dictionary<string, object> k = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Name", name } };
-							if (Find(doc, "Sets", k) != null)
+							string name = (string)inParams["SetName"];
+							if (Find(doc, "Sets", NameKey(name)) != null)
 								throw new Exception("A set named " + name + " already exists");
 							e.SetAttribute("Name", name);
 							return Out(null, null);
@@ -594,11 +577,11 @@ namespace System.Management
 					case "jobtemplates.getsecuritydescriptor":
 						return Out("SecurityDescriptor", Values(e)["SecurityDescriptor"]);
 					case "jobtemplates.setsecuritydescriptor":
-						e.SetAttribute("SecurityDescriptor", System.Convert.ToBase64String((byte[])In(inParams, "SecurityDescriptor")));
+						e.SetAttribute("SecurityDescriptor", System.Convert.ToBase64String((byte[])inParams["SecurityDescriptor"]));
 						return Out(null, null);
 					case "jobs.getoutput":
 						{
-							uint type = System.Convert.ToUInt32(In(inParams, "OutputType"));
+							uint type = System.Convert.ToUInt32(inParams["OutputType"]);
 							string output = ((type & 1) != 0 ? Attr(e, "Output") : "") + ((type & 2) != 0 ? Attr(e, "Error") : "");
 							return Out("Output", output);
 						}
@@ -607,17 +590,16 @@ namespace System.Management
 						return Out(null, null);
 					case "images.add":
 						{
-							Dictionary<string, object> k = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Name", In(inParams, "Name") } };
-							if (In(inParams, "Name") == null || Find(doc, "Images", k) != null)
+							if (inParams["Name"] == null || Find(doc, "Images", NameKey(inParams["Name"])) != null)
 								throw new Exception("Invalid or existing image name");
 							XmlElement image = doc.CreateElement("Images");
 							doc.DocumentElement.AppendChild(image);
-							Write(image, new Dictionary<string, object> { { "Name", In(inParams, "Name") }, { "Description", In(inParams, "Description") }, { "SourcePath", In(inParams, "SourcePath") } });
+							Write(image, new Dictionary<string, object> { { "Name", inParams["Name"] }, { "Description", inParams["Description"] }, { "SourcePath", inParams["SourcePath"] } });
 							return Out(null, null);
 						}
 					case "images.rename":
 						{
-							string name = (string)In(inParams, "imageName");
+							string name = (string)inParams["imageName"];
 							string old = Attr(e, "Name");
 							foreach (XmlElement v in doc.DocumentElement.SelectNodes("ImageVariables"))
 								if (Same(Attr(v, "ImageName"), old))
@@ -630,7 +612,7 @@ namespace System.Management
 							string source = Attr(e, "SourcePath");
 							if (source == null || !File.Exists(source))
 								throw new Exception("The image's source file is not available");
-							File.Copy(source, (string)In(inParams, "DestinationPath"), true);
+							File.Copy(source, (string)inParams["DestinationPath"], true);
 							return Out(null, null);
 						}
 				}
@@ -642,7 +624,7 @@ namespace System.Management
 		{
 			ulong id = 0;
 			foreach (XmlElement j in doc.DocumentElement.SelectNodes("Jobs"))
-				id = Math.Max(id, (ulong)JobValues(j)["JobID"]);
+				id = Math.Max(id, (ulong)Values(j)["JobID"]);
 			return id + 1;
 		}
 
@@ -680,19 +662,18 @@ namespace System.Management
 		private static ulong ExecuteTemplate(XmlDocument doc, XmlElement template, ManagementBaseObject inParams)
 		{
 			Dictionary<string, object> t = Values(template);
-			uint type = System.Convert.ToUInt32(In(inParams, "TargetType"));
+			uint type = System.Convert.ToUInt32(inParams["TargetType"]);
 			if (type != TargetDevice && type != TargetSet)
 				throw new Exception("Invalid target type " + type);
-			Dictionary<string, object> k = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "Name", In(inParams, "TargetName") } };
-			XmlElement target = Need(doc, type == TargetDevice ? "Devices" : "Sets", k);
+			XmlElement target = Need(doc, type == TargetDevice ? "Devices" : "Sets", NameKey(inParams["TargetName"]));
 			string description = (string)t["Description"];
 			return NewJob(doc, target, string.IsNullOrEmpty(description) ? (string)t["Name"] : description, (string)t["Command"],
-				(string)t["Parameters"], In(inParams, "Delivery") ?? t["Delivery"], t["JobWillReboot"]);
+				(string)t["Parameters"], inParams["Delivery"] ?? t["Delivery"], t["JobWillReboot"]);
 		}
 
 		private static void StopJob(XmlDocument doc, XmlElement job)
 		{
-			Dictionary<string, object> v = JobValues(job);
+			Dictionary<string, object> v = Values(job);
 			if ((uint)v["State"] == Running)
 			{
 				job.SetAttribute("State", Stopped.ToString());
@@ -700,7 +681,7 @@ namespace System.Management
 			}
 			foreach (XmlElement j in doc.DocumentElement.SelectNodes("Jobs"))
 			{
-				Dictionary<string, object> c = JobValues(j);
+				Dictionary<string, object> c = Values(j);
 				if ((ulong)c["ParentJobID"] == (ulong)v["JobID"] && (ulong)c["JobID"] != (ulong)v["JobID"])
 					StopJob(doc, j);
 			}

@@ -85,7 +85,7 @@ namespace System.Management
 	public class ManagementObject : ManagementBaseObject
 	{
 		internal string _className;
-		internal Dictionary<string, string> _pathKeys;
+		internal Dictionary<string, object> _pathKeys;
 		private bool _fetched;
 
 		internal ManagementObject(string className, Dictionary<string, object> values)

@@ -90,6 +90,10 @@ namespace Microsoft.Web.UI.WebControls
 			MultiPage target = Target;
 			if (target != null)
 				target.SelectedIndex = SelectedIndex;
+			Page.ClientScript.RegisterClientScriptBlock(typeof(TabStrip), "select",
+				"function TabStrip_select(strip, pages, index, count) { document.getElementById(strip + '_index').value = index; " +
+				"for (var i = 0; i < count; i++) { document.getElementById(strip + '_' + i).style.fontWeight = i == index ? 'bold' : 'normal'; " +
+				"var p = document.getElementById(pages + '_' + i); if (p) p.style.display = i == index ? '' : 'none'; } }", true);
 		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
@@ -110,9 +114,6 @@ namespace Microsoft.Web.UI.WebControls
 		protected override void Render(HtmlTextWriter writer)
 		{
 			writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" id=\"" + ClientID + "_index\" value=\"" + SelectedIndex + "\">");
-			writer.Write("<script>function TabStrip_select(strip, pages, index, count) { document.getElementById(strip + '_index').value = index; " +
-				"for (var i = 0; i < count; i++) { document.getElementById(strip + '_' + i).style.fontWeight = i == index ? 'bold' : 'normal'; " +
-				"var p = document.getElementById(pages + '_' + i); if (p) p.style.display = i == index ? '' : 'none'; } }</script>");
 			base.Render(writer);
 		}
 	}
