@@ -8,6 +8,8 @@ root="$here/src"
 port="${PORT:-8080}"
 [ -f "$root/bin/Microsoft.AdsWeb.dll" ] || { echo "Build first: dotnet build AdsWeb.sln" >&2; exit 1; }
 tmp="$(mktemp -d)"
+# nginx workers run as nobody when started by root: they must reach their temp folders in here.
+chmod 711 "$tmp"
 if [ -z "${ADS_STORE:-}" ]; then
 	export ADS_STORE="$tmp/ads-store.xml"
 	cp "$here/../stubs/ads-store.xml" "$ADS_STORE"

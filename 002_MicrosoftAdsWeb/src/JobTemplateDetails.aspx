@@ -1,8 +1,15 @@
 <%@ Page language="c#" AutoEventWireup="false" ClientTarget="uplevel" Inherits="Microsoft.AdsWeb.JobTemplateDetails" %>
 <%@ Register TagPrefix="ads" TagName="Header" Src="Controls/Header.ascx" %>
 <%@ Register TagPrefix="ads" TagName="ACL" Src="Controls/ACLControl.ascx" %>
+<%@ Register TagPrefix="ads" TagName="PopupList" Src="Controls/PopupList.ascx" %>
 <html>
-<head><title>Job Template</title><script src="js/AdsWeb.js"></script></head>
+<head><title>Job Template</title><script src="js/AdsWeb.js"></script>
+<script>
+function setSetName(name) {
+	document.getElementById("txtSetName").value = name;
+	PopupList_Show("PopupList1", false);
+}
+</script></head>
 <body>
 	<form id="Form1" method="post" runat="server">
 		<ads:Header id="Header1" runat="server" PageName="Job Template" />
@@ -17,7 +24,9 @@
 			<tr><td>Target</td><td>
 				<asp:RadioButton id="rdNone" runat="server" GroupName="target" Text="None" /><br>
 				<asp:RadioButton id="rdDevice" runat="server" GroupName="target" Text="Device" /> <asp:TextBox id="txtDeviceName" runat="server" /><br>
-				<asp:RadioButton id="rdSet" runat="server" GroupName="target" Text="Set" /> <asp:TextBox id="txtSetName" runat="server" /></td></tr>
+				<asp:RadioButton id="rdSet" runat="server" GroupName="target" Text="Set" /> <asp:TextBox id="txtSetName" runat="server" />
+				<a href="javascript:PopupList_Show('PopupList1', true)">Choose...</a>
+				<ads:PopupList id="PopupList1" runat="server" Title="Sets" Style="width:300px" FrameSrc="SetList.aspx?onselect=window.parent.setSetName(%27%25NAME%25%27)%3B" /></td></tr>
 		</table>
 		<%-- Mono's WebForm.js posts back even when client validation fails: the click is stopped here. --%>
 		<asp:ImageButton id="btnSave" runat="server" ImageUrl="images/green_tick.gif" AlternateText="Save" OnClientClick="if (!Page_ClientValidate(&#39;&#39;)) return false;" />

@@ -73,7 +73,15 @@ namespace Microsoft.AdsWeb
 				if( j == null )
 				{
 					//if it is not in our new list.. reload the job and save in the cache - finished it.
-					j = Job.GetJob( lastJob.JobID );
+					// A job deleted since then has nothing to record.
+					try
+					{
+						j = Job.GetJob( lastJob.JobID );
+					}
+					catch( System.Exception )
+					{
+						continue;
+					}
 					if( !j.IsError() )
 					{
 						if( j.TargetType == Job.TargetTypeEnum.Set )

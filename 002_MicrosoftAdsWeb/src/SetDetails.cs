@@ -118,7 +118,7 @@ namespace Microsoft.AdsWeb
 
 		private void btnShowDevices_Click(object sender, System.EventArgs e)
 		{
-			Response.Redirect( "SetDeviceList.aspx?set=" + this._set.Name );
+			Response.Redirect( "SetDeviceList.aspx?set=" + HttpUtility.UrlEncode(this._set.Name) );
 		}
 
 		private void btnDelete_Click(object sender, System.EventArgs e)

@@ -9,7 +9,9 @@
 			<HeaderStyle Font-Bold="True" BackColor="#c0c0d0" />
 			<Columns>
 				<asp:ButtonColumn CommandName="Delete" Text="Delete" />
-				<asp:HyperLinkColumn DataTextField="Name" DataNavigateUrlField="Name" DataNavigateUrlFormatString="SetDetails.aspx?set={0}" HeaderText="Name" />
+				<asp:TemplateColumn HeaderText="Name">
+					<ItemTemplate><a href="SetDetails.aspx?set=<%# HttpUtility.UrlEncode((string)DataBinder.Eval(Container.DataItem, "Name")) %>"><%# HttpUtility.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "Name")) %></a></ItemTemplate>
+				</asp:TemplateColumn>
 				<asp:BoundColumn DataField="Description" HeaderText="Description" />
 			</Columns>
 		</asp:DataGrid>

@@ -314,6 +314,12 @@ namespace System.Management
 		private static XmlElement Need(XmlDocument doc, string className, IDictionary<string, object> keys)
 		{
 			XmlElement e = Find(doc, className, keys);
+			object device;
+			// A service path with an empty DeviceName names the controller's service of that type.
+			if (e == null && string.Compare(className, "Services", true) == 0 && keys.TryGetValue("DeviceName", out device) && Same(device, ""))
+				foreach (XmlElement s in Instances(doc, "Services"))
+					if (e == null && Same(Values(s)["Type"], Convert("u32", keys["Type"])))
+						e = s;
 			if (e == null)
 				throw new Exception("Not found");
 			return e;

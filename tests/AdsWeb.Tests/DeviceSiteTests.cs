@@ -43,6 +43,16 @@ namespace AdsWeb.Tests
 		}
 
 		[Fact]
+		public void NamesWithAmpersandOpenFromTheirLinks()
+		{
+			Set.Create("R&D lab", "Research");
+			JobTemplate.Create("R&D kit", "Kit", "kit.cmd", "");
+			Get(Attr(Regex.Match(Get("SetsConfigure.aspx"), "<a href=[^>]*>R&amp;D lab<").Value, "href"));
+			Assert.Contains("R&amp;D lab Devices", PostBack("__EVENTTARGET", "btnShowDevices"));
+			Assert.Contains("value=\"R&amp;D kit\"", Get(Attr(Regex.Match(Get("JobTemplatesConfigure.aspx"), "<a href=[^>]*>R&amp;D kit<").Value, "href")));
+		}
+
+		[Fact]
 		public void AddRemoveAndDeleteSetDevices()
 		{
 			Get("SetDeviceList.aspx?set=Servers");

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Net.Http;
+using System.Text;
 using Microsoft.Ads;
 using Xunit;
 
@@ -36,6 +38,22 @@ namespace AdsWeb.Tests
 			Assert.Contains("devicedetails.aspx?device=PC-01", page);
 			Assert.Contains("jobdetail.aspx?id=8", page);
 			Assert.Contains("devicedetails.aspx?device=PC-01", Get("RunningJobs.aspx"));
+		}
+
+		[Fact]
+		public void RunningJobsSkipsAJobDeletedSince()
+		{
+			Assert.Contains("jobdetail.aspx?id=6", Get("RunningJobs.aspx"));
+			Job.GetJob(6).Delete();
+			Get("RunningJobs.aspx");
+			Assert.Contains("There are no jobs running.", Get("RunningJobs.aspx"));
+		}
+
+		[Fact]
+		public void LargeFormPostIsServed()
+		{
+			HttpResponseMessage r = Http.PostAsync("help.aspx", new StringContent("a=" + new string('x', 20000), Encoding.ASCII, "application/x-www-form-urlencoded")).Result;
+			Assert.True(r.IsSuccessStatusCode, r.StatusCode.ToString());
 		}
 
 		[Fact]

@@ -42,6 +42,14 @@ namespace AdsWeb.Tests
 		}
 
 		[Fact]
+		public void ServiceByItsTypeIsTheControllersService()
+		{
+			Service controller = Service.GetService(Service.ServiceType.Controller);
+			Assert.Equal("ADSCONTROLLER", controller.DeviceName);
+			Assert.Equal("ADS Controller", controller.Description);
+		}
+
+		[Fact]
 		public void ControllerServiceAndItsVariables()
 		{
 			Assert.Equal(1, ServiceCollection.Load().Count);

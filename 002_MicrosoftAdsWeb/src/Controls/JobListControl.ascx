@@ -10,7 +10,7 @@
 				<ItemTemplate><%# HttpUtility.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "Description")) %></ItemTemplate>
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Target">
-				<ItemTemplate><asp:LinkButton id="lnkTarget" runat="server" CommandName="GotoTarget" Text='<%# HttpUtility.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "TargetName")) %>' /></ItemTemplate>
+				<ItemTemplate><asp:LinkButton id="lnkTarget" runat="server" CommandName="GotoTarget" OnClientClick="window.event.cancelBubble = true;" Text='<%# HttpUtility.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "TargetName")) %>' /></ItemTemplate>
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Command">
 				<ItemTemplate><%# HttpUtility.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "Command")) %></ItemTemplate>

@@ -248,11 +248,11 @@ namespace Microsoft.AdsWeb.Controls
 				// raised.
 				if(job.TargetType == Job.TargetTypeEnum.Device)
 				{
-					Response.Redirect("DeviceDetails.aspx?device=" + job.TargetName);
+					Response.Redirect("DeviceDetails.aspx?device=" + HttpUtility.UrlEncode(job.TargetName));
 				}
 				else if(job.TargetType == Job.TargetTypeEnum.Set)
 				{
-					Response.Redirect("SetDetails.aspx?set=" + job.TargetName);
+					Response.Redirect("SetDetails.aspx?set=" + HttpUtility.UrlEncode(job.TargetName));
 				}				
 			}
 			else

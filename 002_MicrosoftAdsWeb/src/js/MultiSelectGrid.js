@@ -31,7 +31,8 @@ function Grid_select(gridId, rowId, single) {
 	var row = document.getElementById(rowId) || window.event.currentTarget;
 	var box = Grid_rowBox(row);
 	var target = window.event ? window.event.target : null;
-	var on = target == box ? box.checked : !(box && box.checked);
+	// A click toggles the row; the second click of a double-click leaves it selected.
+	var on = (window.event && window.event.detail > 1) || (target == box ? box.checked : !(box && box.checked));
 	if (single || Grid_table(gridId).getAttribute("SingleSelect") == "true") {
 		var rows = Grid_rows(gridId);
 		for (var i = 0; i < rows.length; i++) Grid_mark(rows[i], false);
