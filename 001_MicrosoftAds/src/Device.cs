@@ -472,8 +472,8 @@ namespace Microsoft.Ads
 			get
 			{
 				// A new WMI object is built on every access, so each use reflects the current
-				// provider state. The name goes into the path unescaped.
-				return (new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Devices.Name='{0}'", Name)), null));
+				// provider state. The name is escaped inside the quoted key.
+				return (new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Devices.Name='{0}'", AdsSystem.EscapeWql(Name))), null));
 			}
 		}
 
@@ -528,7 +528,7 @@ namespace Microsoft.Ads
 			
 			// The path is bound but not fetched here; the first property read queries the
 			// provider, and a device that does not exist fails at that point.
-			device._FromManagementObject(new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Devices.Name='{0}'", name)), null));
+			device._FromManagementObject(new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Devices.Name='{0}'", AdsSystem.EscapeWql(name))), null));
 			return device;
 		}
 

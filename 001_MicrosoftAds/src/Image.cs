@@ -155,9 +155,9 @@ namespace Microsoft.Ads
 				if (this.Name == null)
 					return null;
 
-				// A new WMI object is built on every access and the name goes in unescaped. When
+				// A new WMI object is built on every access and the name goes in escaped. When
 				// Name is null this returns null, and Delete and SetInfo would then throw.
-				return (new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Images.Name='{0}'", Name)), null));
+				return (new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Images.Name='{0}'", AdsSystem.EscapeWql(Name))), null));
 			}
 		}
 		//

@@ -114,7 +114,7 @@ namespace Microsoft.Ads
                 if (Parent == null) return null;
 
                 return new ManagementObject(AdsSystem.AdsScope,new ManagementPath(
-                    string.Format("ImageVariables.Name='{0}',ImageName='{1}',Namespace='User'",Name,((Image)Parent).Name)),null);
+                    string.Format("ImageVariables.Name='{0}',ImageName='{1}',Namespace='{2}'",AdsSystem.EscapeWql(Name),AdsSystem.EscapeWql(((Image)Parent).Name),AdsSystem.EscapeWql(NameSpace))),null);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Management;
 using System.IO;
 using System.Xml;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace Microsoft.Ads
 {
@@ -508,9 +509,11 @@ namespace Microsoft.Ads
                 }
 
                 // Find the job node
+                // A command holding an apostrophe is quoted with double quotes instead.
                 XmlElement n = (XmlElement)x.SelectSingleNode(
-                    string.Format("adsWeb/job[@command='{0}']",cmd));
-                if (null == n)
+                    string.Format(cmd.Contains("'") ? "adsWeb/job[@command=\"{0}\"]" : "adsWeb/job[@command='{0}']",cmd));
+                // An entry without durations gives no estimate either.
+                if (null == n || n.InnerText == "")
                     return null;
 
                 // The text is a comma-separated list of seconds, one per child device, written by
@@ -520,7 +523,7 @@ namespace Microsoft.Ads
 
                 for (int i = 0; i < strEstArray.GetLength(0); i++)
                 {
-                    _estimatedTaskDuration[i] = Convert.ToDouble(strEstArray[i]);
+                    _estimatedTaskDuration[i] = Convert.ToDouble(strEstArray[i], CultureInfo.InvariantCulture);
                 }
                 return _estimatedTaskDuration;
             }
@@ -561,12 +564,13 @@ namespace Microsoft.Ads
                 if (rep != "")
                 {
                     // d.ToString() is passed as a string, so the ##.## format has no effect and
-                    // the full default double text is written.
-                    rep += string.Format(",{0:##.##}", d.ToString());
+                    // the full double text is written, in the invariant culture so that the commas
+                    // only separate the durations.
+                    rep += string.Format(",{0:##.##}", d.ToString(CultureInfo.InvariantCulture));
                 }
                 else
                 {
-                    rep = string.Format("{0:##.##}", d.ToString());
+                    rep = string.Format("{0:##.##}", d.ToString(CultureInfo.InvariantCulture));
                 }
             }
 
@@ -587,7 +591,7 @@ namespace Microsoft.Ads
             }
 
             XmlElement n = (XmlElement)d1.SelectSingleNode(
-                string.Format("adsWeb/job[@command='{0}']",cmd));
+                string.Format(cmd.Contains("'") ? "adsWeb/job[@command=\"{0}\"]" : "adsWeb/job[@command='{0}']",cmd));
             if (null == n)
             {
                 n = d1.CreateElement("job");

@@ -185,7 +185,7 @@ namespace Microsoft.Ads
                 inParams["TargetType"] = (uint)targetType;
 
                 // Xml commands are executed with delivery 0.
-                if(Command.ToLower().EndsWith(".xml"))
+                if(Command != null && Command.ToLower().EndsWith(".xml"))
                 {
                     inParams["Delivery"] = 0;
                 }
@@ -208,7 +208,7 @@ namespace Microsoft.Ads
             get
             {
                 // Devices are cached after the first read and not reloaded if template membership
-                // changes.
+                // changes. A failed read is not kept.
                 if (_devices != null)
                 {
                     return _devices;
@@ -224,8 +224,9 @@ namespace Microsoft.Ads
                 }
                 catch (Exception e)
                 {
+                    _devices = null;
                     throw new ApplicationException(
-                        string.Format("Error getting devices for JobTemplate {0}: {1}",_name,e.Message,e));
+                        string.Format("Error getting devices for JobTemplate {0}: {1}",_name,e.Message),e);
                 }
                 return _devices;
             }
@@ -246,7 +247,7 @@ namespace Microsoft.Ads
                 if (Name == null) return null;
 
                 return new ManagementObject(AdsSystem.AdsScope, new ManagementPath(
-                    string.Format("JobTemplates.Name='{0}'", Name)), null);
+                    string.Format("JobTemplates.Name='{0}'", AdsSystem.EscapeWql(Name))), null);
             }
         }
 

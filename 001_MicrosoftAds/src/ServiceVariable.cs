@@ -85,9 +85,8 @@ namespace Microsoft.Ads
                 }
 
                 // The WMI object path keys on name, device name, numeric service type and
-                // namespace, so all four must match the stored instance; the name is inserted
-                // without quote escaping, unlike the set path.
-                string path = string.Format("ServiceVariables.Name='{0}',DeviceName='{3}',Type={1},Namespace='{2}'", Name, (uint)((Service)Parent).Type, NameSpace, ((Service)Parent).DeviceName);
+                // namespace, so all four must match the stored instance; the strings are escaped.
+                string path = string.Format("ServiceVariables.Name='{0}',DeviceName='{3}',Type={1},Namespace='{2}'", AdsSystem.EscapeWql(Name), (uint)((Service)Parent).Type, AdsSystem.EscapeWql(NameSpace), AdsSystem.EscapeWql(((Service)Parent).DeviceName));
                 
                 // Get the management object
                 return new ManagementObject(AdsSystem.AdsScope, new ManagementPath(path), null);

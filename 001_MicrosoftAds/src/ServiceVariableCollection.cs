@@ -60,10 +60,9 @@ namespace Microsoft.Ads
                 }
                 return devcoll;
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
-                // The original error is dropped, so callers get only this generic message.
-                throw new System.Exception("Error loading Service Variables.");
+                throw new System.Exception("Error loading Service Variables.", e);
             }
         }
         //============================================================

@@ -33,6 +33,11 @@ namespace Microsoft.Ads
 
             set
             {
+                // A set made with the parameterless constructor is known by the first name given.
+                if (_originalName == null)
+                {
+                    _originalName = value;
+                }
                 _name = value;
             }
         }
@@ -63,17 +68,14 @@ namespace Microsoft.Ads
                 ManagementObject obj = NativeObject;
 
                 ManagementBaseObject methodParams = obj.GetMethodParameters("AddDevice");
-                // The device is passed as a WMI object path string, so the name is embedded
-                // without escaping.
-                methodParams["Device"] = string.Format("Devices.Name='{0}'", deviceName);
+                // The device is passed as a WMI object path string, with the name escaped.
+                methodParams["Device"] = string.Format("Devices.Name='{0}'", AdsSystem.EscapeWql(deviceName));
 
                 ManagementBaseObject outParams = obj.InvokeMethod("AddDevice", methodParams, null);
             }
             catch (System.Exception e)
             {
-                // The exception is passed as a fifth format argument that has no placeholder, so
-                // it is not attached as the inner exception.
-                throw new System.ApplicationException(string.Format("Error adding device {0} to set {1}: {2}", deviceName, _name, e.Message, e));
+                throw new System.ApplicationException(string.Format("Error adding device {0} to set {1}: {2}", deviceName, _name, e.Message), e);
             }
         }
 
@@ -89,13 +91,13 @@ namespace Microsoft.Ads
                 ManagementObject obj = NativeObject;
 
                 ManagementBaseObject methodParams = obj.GetMethodParameters("RemoveDevice");
-                methodParams["Device"] = string.Format("Devices.Name='{0}'", deviceName);
+                methodParams["Device"] = string.Format("Devices.Name='{0}'", AdsSystem.EscapeWql(deviceName));
 
                 ManagementBaseObject outParams = obj.InvokeMethod("RemoveDevice", methodParams, null);
             }
             catch (System.Exception e)
             {
-                throw new System.ApplicationException(string.Format("Error removing device {0} from set {1}: {2}", deviceName, _name, e.Message, e));
+                throw new System.ApplicationException(string.Format("Error removing device {0} from set {1}: {2}", deviceName, _name, e.Message), e);
             }
         }
 
@@ -129,7 +131,7 @@ namespace Microsoft.Ads
             get
             {
                 // The device list is loaded once and cached; later membership changes through
-                // AddDevice or RemoveDevice do not refresh it.
+                // AddDevice or RemoveDevice do not refresh it. A failed load is not kept.
                 if (_devices != null)
                 {
                     return _devices;
@@ -148,6 +150,7 @@ namespace Microsoft.Ads
                 }
                 catch (System.Exception e)
                 {
+                    _devices = null;
                     throw new System.ApplicationException(string.Format("Error getting devices for set {0}: {1}", _name, e.Message), e);
                 }
 
@@ -192,14 +195,14 @@ namespace Microsoft.Ads
         {
             get
             {
-                // The check is on Name, but the path uses _originalName, which stays null on a set
-                // built by the parameterless constructor.
+                // The check is on Name; the path uses _originalName, which the Name setter fills on
+                // a set built by the parameterless constructor.
                 if (Name == null)
                 {
                     return null;
                 }
-                // Single quotes are escaped so a name such as O'Brien stays inside the quoted key.
-                return new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Sets.Name='{0}'", _originalName.Replace("'", "\\'"))), null);
+                // The name is escaped so a name such as O'Brien stays inside the quoted key.
+                return new ManagementObject(AdsSystem.AdsScope, new ManagementPath(string.Format("Sets.Name='{0}'", AdsSystem.EscapeWql(_originalName))), null);
             }
         }
 

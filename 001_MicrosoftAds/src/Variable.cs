@@ -397,13 +397,14 @@ namespace Microsoft.Ads
 				if (this.Parent == null)
 					return null;
 
-				// The key is made of name, device name and the User namespace. Values are inserted
-				// unescaped, so a quote in a name breaks the path.
+				// The key is made of name, device name and namespace, each escaped inside its
+				// quotes.
 				return (new ManagementObject(AdsSystem.AdsScope, 
 					new ManagementPath(string.Format(
-										"DeviceVariables.Name='{0}',DeviceName='{1}',Namespace='User'", 
-										Name,
-										((Device)this.Parent).Name)), 
+										"DeviceVariables.Name='{0}',DeviceName='{1}',Namespace='{2}'", 
+										AdsSystem.EscapeWql(Name),
+										AdsSystem.EscapeWql(((Device)this.Parent).Name),
+										AdsSystem.EscapeWql(NameSpace))), 
 					null));
 			}
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Microsoft.Ads;
 using Xunit;
@@ -16,6 +17,11 @@ namespace AdsWeb.Tests
 			DeviceCollection found = DeviceCollection.Load("Name LIKE 'pc-0%' AND Description LIKE 'Lab%'");
 			Assert.Equal(new[] { "PC-01", "PC-02", "PC-09" }, new[] { found[0].Name, found[1].Name, found[2].Name });
 			Assert.Equal(5, DeviceCollection.Load("").Count);
+
+			Device quoted = Device.Create("O'Neil", "Quoted");
+			quoted.Description = "Saved";
+			quoted.SetInfo();
+			Assert.Equal("Saved", Device.GetDevice("O'Neil").Description);
 		}
 
 		[Fact]
@@ -76,6 +82,19 @@ namespace AdsWeb.Tests
 
 			vars["owner"].Delete();
 			Assert.Null(Device.GetDevice("PC-01").Variables["owner"]);
+
+			Variable quoted = d.Variables.Create("it's", "a", false);
+			quoted.Value = "b";
+			quoted.SetInfo();
+			Assert.Equal("b", Device.GetDevice("PC-01").Variables["it's"].Value);
+
+			// A system variable is saved in its own namespace, not over the user one of that name.
+			File.WriteAllText(Store, File.ReadAllText(Store).Replace("</adsStore>", "<DeviceVariables Name=\"site\" DeviceName=\"PC-03\" Namespace=\"System\" Value=\"B1\" Attribute=\"3\" /></adsStore>"));
+			Variable system = Device.GetDevice("PC-03").Variables[1];
+			system.Value = "B2";
+			system.SetInfo();
+			Assert.Equal("Building 4", Device.GetDevice("PC-03").Variables["site"].Value);
+			Assert.Equal("B2", Device.GetDevice("PC-03").Variables[1].Value);
 		}
 
 		[Fact]

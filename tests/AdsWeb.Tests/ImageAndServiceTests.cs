@@ -31,6 +31,8 @@ namespace AdsWeb.Tests
 			File.Delete(source);
 			File.Delete(dest);
 			Assert.Throws<ApplicationException>(() => Image.GetImage("XP-SP2").Retrieve(dest));
+			Image.Add("O'Neil image", "Quoted", source);
+			Assert.Equal("Quoted", Image.GetImage("O'Neil image").Description);
 		}
 
 		[Fact]
@@ -39,6 +41,20 @@ namespace AdsWeb.Tests
 			ImageVariable v = ImageVariable.Create(Image.GetImage("XP-SP2"), "key", "abc", true);
 			Assert.Equal(Variable.AttributeValue.ReadWriteEncrypted, v.Attribute);
 			Assert.Equal(Variable.AttributeValue.ReadWrite, ImageVariable.Create(Image.GetImage("XP-SP2"), "k2", "x", false).Attribute);
+		}
+
+		[Fact]
+		public void SystemImageVariableIsSavedInItsNamespace()
+		{
+			File.WriteAllText(Store, File.ReadAllText(Store).Replace("</adsStore>", "<ImageVariables Name=\"Arch\" ImageName=\"XP-SP2\" Namespace=\"System\" Value=\"x86\" Attribute=\"3\" /></adsStore>"));
+			Image img = Image.GetImage("XP-SP2");
+			img.UserVariables.Create("Arch", "mine", false);
+			Variable arch = img.SystemVariables["Arch"];
+			arch.Value = "x64";
+			arch.SetInfo();
+			Image again = Image.GetImage("XP-SP2");
+			Assert.Equal("x64", again.SystemVariables["Arch"].Value);
+			Assert.Equal("mine", again.UserVariables["Arch"].Value);
 		}
 
 		[Fact]

@@ -21,6 +21,7 @@ namespace AdsWeb.Tests
 			Assert.Equal("Lab", again.TargetName);
 			Assert.True(again.WillReboot);
 			Assert.Equal("/all", again.Parameters);
+			Assert.Equal("kit.cmd", JobTemplate.Create("O'Neil kit", "Quoted", "kit.cmd", "").Command);
 		}
 
 		[Fact]
@@ -36,6 +37,7 @@ namespace AdsWeb.Tests
 			Assert.Equal(Job.TargetTypeEnum.Set, onSet.TargetType);
 			Assert.Equal(2, onSet.Children.Count);
 			Assert.Throws<System.ApplicationException>(() => t.Execute("nope", JobTemplate.TargetTypeValue.Devices));
+			Assert.True(JobTemplate.Create("No command", "", null, null).Execute("PC-04", JobTemplate.TargetTypeValue.Devices) > 0);
 		}
 
 		[Fact]

@@ -80,6 +80,11 @@ namespace AdsWeb.Tests
 			Assert.Equal(tools.StartTime.AddSeconds(900), tools.EstimatedEndTime);
 			Job patch = Job.GetJob((ulong)Set.GetSet("Lab").Execute("again", "patch.cmd", "", false, false));
 			Assert.Equal(patch.StartTime.AddSeconds(1800), patch.EstimatedEndTime);
+
+			Variable v = controller.UserVariables["AdsWebCache"];
+			v.Value = v.Value.Replace("</adsWeb>", "<job command=\"inventory.cmd\"></job></adsWeb>");
+			v.SetInfo();
+			Assert.Equal(running.StartTime.AddMinutes(10), Job.GetJob(6).EstimatedEndTime);
 		}
 
 		static ulong[] Ids(System.Collections.IEnumerable jobs)
