@@ -315,5 +315,23 @@ namespace Microsoft.AdsWeb
             // FormatException.
             return System.Convert.ToBoolean(value);
         }
+
+		/// <summary>
+		/// Whether script that a request hands over only calls a page function by its name: with the
+		/// placeholder as its one quoted argument, or the name alone when there is no placeholder.
+		/// </summary>
+		public static bool IsScriptCallback(string script, string placeholder)
+		{
+			return script != null && System.Text.RegularExpressions.Regex.IsMatch(script, placeholder == null ? @"^[\w.]*$" :
+				@"^[\w.]+\('" + System.Text.RegularExpressions.Regex.Escape(placeholder) + @"'\);?$");
+		}
+
+		/// <summary>
+		/// Whether a page that a request names to go back to is one of this site's ("/...").
+		/// </summary>
+		public static bool IsLocalUrl(string url)
+		{
+			return url != null && url.StartsWith("/") && !url.StartsWith("//") && !url.StartsWith("/\\");
+		}
 	}
 }

@@ -41,6 +41,12 @@ namespace Microsoft.AdsWeb
 				throw( new Exception( "Invalid external device command " + commandName )  );
 			}
 
+			// onDone is this site's page to go back to.
+			if( !Utils.IsLocalUrl(Request["onDone"]) )
+			{
+				throw( new Exception( "Invalid page to go back to" ) );
+			}
+
 			foreach( string deviceName in devicesString.Split(',') )
 			{
 				try
@@ -62,15 +68,15 @@ namespace Microsoft.AdsWeb
 			}
 			
 
-			string doneCode = Request["onDone"];
+			string doneUrl = Request["onDone"];
 			if( _error == ""  )
 			{
-				Response.Write("<script>" + doneCode + ";</script>"  );
+				Response.Write("<script>location.replace('" + HttpUtility.JavaScriptStringEncode(doneUrl) + "');</script>"  );
 			}
 			else
 			{
 				Response.Write("<script>showError('" + _error.Replace("'", "\\'").Replace("\r\n", "") + "');</script>");
-				Response.Write("<div align=center><a href=\"javascript:" + doneCode + "\"><img src='images/button_close.gif' border=0></a></div>");
+				Response.Write("<div align=center><a href=\"" + HttpUtility.HtmlAttributeEncode(doneUrl) + "\"><img src='images/button_close.gif' border=0></a></div>");
 			}
 		}
 
@@ -81,7 +87,7 @@ namespace Microsoft.AdsWeb
 			{
 				currentDevice = Device.GetDevice(deviceName);
 				command = Regex.Replace(command, @"\$((\\\$)|[^\$(\\\$)])+\$", new MatchEvaluator(currentDevice.MatchDeviceVariable));
-				Response.Write("<script>" + string.Format("runCommand('{0}');",command) + "</script>");
+				Response.Write("<script>" + string.Format("runCommand('{0}');",HttpUtility.JavaScriptStringEncode(command)) + "</script>");
 				return;
 			}
 
@@ -114,7 +120,7 @@ namespace Microsoft.AdsWeb
 				string timeout  = xml.GetAttribute("timeout");
 
 				p.StartInfo.FileName = commandFilename;
-				p.StartInfo.Arguments = commandParameters.Replace( "%Device.Name%", deviceName );
+				p.StartInfo.Arguments = commandParameters.Replace( "%Device.Name%", QuoteArgument(deviceName) );
 
 				if( logOutput )
 				{
@@ -123,13 +129,21 @@ namespace Microsoft.AdsWeb
 				}
 				/// Start the command
 				p.Start();
+				if( logOutput )
+				{
+					// The output is read as it comes, so a full pipe never stops the command.
+					p.BeginOutputReadLine();
+				}
 
 				/// Wait for it if needed.
 				if( waitEnd  )
 				{
 					if( timeout != "" )
 					{
-						p.WaitForExit( Convert.ToInt32(timeout)  );
+						if( !p.WaitForExit( Convert.ToInt32(timeout) ) && abortOnError )
+						{
+							throw( new Exception("Command " + commandFilename + " " + commandParameters + " timed out" ) );
+						}
 					}
 					else
 					{
@@ -161,6 +175,16 @@ namespace Microsoft.AdsWeb
 			} 
 				
 			return success;
+		}
+
+		/// <summary>
+		/// The value as one argument of a command line: in double quotes, with a quote and the
+		/// backslashes before it or before the closing quote escaped.
+		/// </summary>
+		private static string QuoteArgument( string value )
+		{
+			value = Regex.Replace( value, @"(\\*)""", @"$1$1\""" );
+			return "\"" + Regex.Replace( value, @"(\\+)$", "$1$1" ) + "\"";
 		}
 
 

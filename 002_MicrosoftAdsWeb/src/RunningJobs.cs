@@ -308,7 +308,7 @@ namespace Microsoft.AdsWeb
 				int iProgress = Convert.ToInt32( progress * 100 );
 
 				// only show 100% right before the job finishes
-				if( runningChildIndex == j.Children.Count-1 && iProgress <= 95  )
+				if( runningChildIndex == j.Children.Count-1 || iProgress <= 95  )
 				{
 					w = String.Format("{0:#%}", progress);
 				}
@@ -318,7 +318,7 @@ namespace Microsoft.AdsWeb
 				}
 
 			}
-			catch( System.DivideByZeroException )
+			catch( System.OverflowException )
 			{
 
 			}

@@ -91,7 +91,12 @@ namespace Microsoft.AdsWeb
 			}
 
 			string action = Request["action"];
-			action = action.Replace("_DEVICES_", names );
+			// The action calls a function of the opening page with the names; other script is refused.
+			if( !Utils.IsScriptCallback(action, "_DEVICES_") )
+			{
+				throw( new Exception("Invalid action") );
+			}
+			action = action.Replace("_DEVICES_", HttpUtility.JavaScriptStringEncode(names) );
 				
 			Response.Write( "<script>" + action + "; window.close();</script>"  );
 

@@ -37,7 +37,8 @@ namespace Microsoft.AdsWeb
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			this.setName = Request["set"];
+			// After a save the set is known by the name it was saved under.
+			this.setName = ViewState["set"] != null ? (string)ViewState["set"] : Request["set"];
 
 			if( this.setName != "" && this.setName != null ) 
 			{
@@ -114,6 +115,7 @@ namespace Microsoft.AdsWeb
 			}
 
 			this.btnShowDevices.Visible	= true;
+			ViewState["set"] = this._set.Name;
 		}
 
 		private void btnShowDevices_Click(object sender, System.EventArgs e)
@@ -131,7 +133,7 @@ namespace Microsoft.AdsWeb
 
 		private void RegisterSetChange( string name )
 		{
-			Page.RegisterStartupScript("setNameChange", "<script>onSetNameChange('" + name + "');</script>" );
+			Page.RegisterStartupScript("setNameChange", "<script>onSetNameChange('" + HttpUtility.JavaScriptStringEncode(name) + "');</script>" );
 		}
 	}
 }

@@ -23,6 +23,9 @@ namespace Microsoft.AdsWeb
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			onselect = Request["onselect"];
+			// Rows call a function of the page with their name; other script is not taken.
+			if( !Utils.IsScriptCallback(onselect, "%NAME%") )
+				onselect = null;
 
 
 			Grid.DataSource = SetCollection.Load();
@@ -62,7 +65,8 @@ namespace Microsoft.AdsWeb
 				default:
 
 					string setName = ((Label)((TableRow)e.Item).Cells[0].Controls[1]).Text ;
-					e.Item.Attributes["onclick"] = onselect.Replace("%NAME%", setName );
+					if( onselect != null )
+						e.Item.Attributes["onclick"] = onselect.Replace("%NAME%", HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlDecode(setName)) );
 
 					e.Item.Attributes.Add("onmouseover","this.style.backgroundColor='#9e9eb9'");
 					e.Item.Attributes.Add("onmouseout","this.style.backgroundColor='#e5e5ec'");

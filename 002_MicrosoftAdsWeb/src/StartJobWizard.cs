@@ -283,7 +283,7 @@ namespace Microsoft.AdsWeb
 			
 			// name
 			tableCell = new System.Web.UI.WebControls.TableCell();
-			tableCell.Text = "<img src='" + imgURL + "'>&nbsp;" + name + "&nbsp;&nbsp;" + message;
+			tableCell.Text = "<img src='" + imgURL + "'>&nbsp;" + HttpUtility.HtmlEncode(name) + "&nbsp;&nbsp;" + message;
 			tableRow.Cells.Add(tableCell);
 			
 			// add Row			

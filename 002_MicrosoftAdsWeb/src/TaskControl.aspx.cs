@@ -45,7 +45,8 @@ namespace Microsoft.AdsWeb
 			string manage = Request["manage"];
 			string devices = Request["devices"];
 			
-			if (manage == "") {
+			// onStatusChange names a function of the page; onDone is this site's page to go back to.
+			if (manage == "" || !Utils.IsScriptCallback(onStatusChange, null) || !Utils.IsLocalUrl(Request["onDone"])) {
 				throw new Exception("Invalid Arguments to TakeControl.aspx");
 			}
 
@@ -65,7 +66,7 @@ namespace Microsoft.AdsWeb
 				}
 				
 				try { // inner try: device updates
-					Response.Write("<script>showMessage('" + string.Format(message, deviceName) +"');</script>");
+					Response.Write("<script>showMessage('" + HttpUtility.JavaScriptStringEncode(string.Format(message, deviceName)) +"');</script>");
 					Response.Flush();
 					
 					if (manage == "0") {
@@ -77,7 +78,7 @@ namespace Microsoft.AdsWeb
 					if (onStatusChange != "") {
 						Response.Write (string.Format("<script>{0}('{1}','{2}','{3}');</script>",
 							onStatusChange,
-							device.Name,
+							HttpUtility.JavaScriptStringEncode(device.Name),
 							device.Control.ToString(),
 							device.StateDescription
 						));
@@ -92,7 +93,7 @@ namespace Microsoft.AdsWeb
 			
 			if (_error == "")
 			{
-                Response.Write ("<script>" + onDone + ";</script>");
+                Response.Write ("<script>location.replace('" + HttpUtility.JavaScriptStringEncode(onDone) + "');</script>");
             }
             else
             {
@@ -100,7 +101,7 @@ namespace Microsoft.AdsWeb
                 _error = _error.Replace("\r\n", "<BR>");
 
                 Response.Write ("<script>showError('" + _error + "');</script>");
-                Response.Write ("<div align=center><a href=\"javascript:" + onDone + "\"><img src='images/button_close.gif' border=0></a></div>");
+                Response.Write ("<div align=center><a href=\"" + HttpUtility.HtmlAttributeEncode(onDone) + "\"><img src='images/button_close.gif' border=0></a></div>");
             }
         }
 	}

@@ -131,7 +131,7 @@ namespace Microsoft.AdsWeb
 
                 if (_stdOut == null || _stdOut == "")
                 {
-                    if (_stdErr != "")
+                    if (!string.IsNullOrEmpty(_stdErr))
                         TabStrip1.SelectedIndex = 1;
                 }
 

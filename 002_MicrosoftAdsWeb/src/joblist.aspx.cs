@@ -63,7 +63,15 @@ namespace Microsoft.AdsWeb
 
 		private void btnFind_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
-			GetQuery();
+			try
+			{
+				GetQuery();
+			}
+			catch(FormatException)
+			{
+				ShowDateError();
+				return;
+			}
 			JobCollection jobs = JobCollection.Load(query);
 			jobs.Sort();
 			JobListControl.DataSource = jobs;
@@ -73,7 +81,15 @@ namespace Microsoft.AdsWeb
 
 		private void btnDelete_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
-			GetQuery();
+			try
+			{
+				GetQuery();
+			}
+			catch(FormatException)
+			{
+				ShowDateError();
+				return;
+			}
 			JobCollection jobs = JobCollection.Load(query);
 
 			DateTime deadline = DateTime.Now + new TimeSpan(0,0,1,0,0);
@@ -141,6 +157,13 @@ namespace Microsoft.AdsWeb
 				Job.JobState jState = (Job.JobState) Enum.Parse(typeof(Job.JobState),state, true);
 				AddQuery("State = {0}", ((uint)jState).ToString());
 			}
+		}
+
+		// A start or end date that does not parse is reported, and nothing is searched or deleted.
+		private void ShowDateError()
+		{
+			CustomValidator1.ErrorMessage = "Please enter the dates as, for example, 11 Dec 2026.";
+			CustomValidator1.IsValid = false;
 		}
 
 		private void AddQuery(string itemFormat, string item)

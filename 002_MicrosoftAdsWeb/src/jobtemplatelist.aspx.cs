@@ -23,6 +23,9 @@ namespace Microsoft.AdsWeb
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			onselect = Request["onselect"];
+			// Rows call a function of the page with their name; other script is not taken.
+			if (!Utils.IsScriptCallback(onselect, "%NAME%"))
+				onselect = null;
 
 			JobTemplateCollection templateList = JobTemplateCollection.Load();
 			if (Request["allowNone"]=="1")
@@ -61,7 +64,8 @@ namespace Microsoft.AdsWeb
 			if (itemType != ListItemType.Header && itemType != ListItemType.Footer && itemType != ListItemType.Separator)
 			{
 				String name = ((Label)e.Item.Cells[0].Controls[1]).Text;
-				e.Item.Attributes["onclick"] = onselect.Replace("%NAME%",name);
+				if (onselect != null)
+					e.Item.Attributes["onclick"] = onselect.Replace("%NAME%",HttpUtility.JavaScriptStringEncode(name));
                 e.Item.Attributes.Add("onmouseover","this.style.backgroundColor='#9e9eb9'");
                 e.Item.Attributes.Add("onmouseout","this.style.backgroundColor='#e5e5ec'");	
 			}

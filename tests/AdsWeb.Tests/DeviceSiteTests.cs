@@ -29,6 +29,8 @@ namespace AdsWeb.Tests
 		{
 			Get("SetDetails.aspx?new=1");
 			Assert.Contains("onSetNameChange('Kiosks')", PostBack("txtName", "Kiosks", "txtDescription", "Lobby", "btnSave.x", "1", "btnSave.y", "1"));
+			PostBack("__EVENTTARGET", "btnShowDevices");
+			Assert.EndsWith("SetDeviceList.aspx?set=Kiosks", PageUrl.ToString());
 			Get("SetDetails.aspx?set=Kiosks");
 			Assert.Contains("onSetNameChange('Kiosk2')", PostBack("txtName", "Kiosk2", "txtDescription", "Hall", "btnSave.x", "1", "btnSave.y", "1"));
 			Assert.Equal("Hall", Set.GetSet("Kiosk2").Description);
@@ -40,6 +42,8 @@ namespace AdsWeb.Tests
 			Get("SetsConfigure.aspx");
 			PostBack("__EVENTTARGET", "SetGrid$ctl01$ctl00");
 			Assert.Equal(1, SetCollection.Load().Count);
+			Get("SetDetails.aspx?new=1");
+			Assert.Contains("onSetNameChange('O\\u0027Brien lab')", PostBack("txtName", "O'Brien lab", "btnSave.x", "1", "btnSave.y", "1"));
 		}
 
 		[Fact]
@@ -88,20 +92,27 @@ namespace AdsWeb.Tests
 			Assert.Equal("PC-01,PC-02", Listed(PostBack("txtDescription", "lab", "btnFind.x", "1", "btnFind.y", "1")));
 			Assert.Equal("PC-02", Listed(PostBack("txtAdminIPAddr", "10.0.0.1", "btnFind.x", "1", "btnFind.y", "1")));
 			Assert.Equal("<script>done('PC-02'); window.close();</script>", PostBack(Check("PC-02"), "on", "btnOk.x", "1", "btnOk.y", "1"));
+
+			Device.Create("O'Neil", "spare");
+			Get("SelectDeviceDialog.aspx?action=" + Uri.EscapeDataString("done('_DEVICES_')"));
+			PostBack("txtName", "O'", "btnFind.x", "1", "btnFind.y", "1");
+			Assert.Equal("<script>done('O\\u0027Neil'); window.close();</script>", PostBack(Check("O&#39;Neil"), "on", "btnOk.x", "1", "btnOk.y", "1"));
 		}
 
 		[Fact]
 		public void TakeAndReleaseControl()
 		{
-			string page = Get("TaskControl.aspx?manage=1&devices=PC-02,PC-04&onStatusChange=showStatus&onDone=done()");
+			Device.Create("O'Neil", "spare");
+			string page = Get("TaskControl.aspx?manage=1&devices=PC-02,PC-04,O'Neil&onStatusChange=showStatus&onDone=%2FDeviceList.aspx");
 			Assert.Contains("showMessage('Taking control of PC-02')", page);
 			Assert.Contains("showStatus('PC-04','True','Disconnected')", page);
-			Assert.Contains("<script>done();</script>", page);
+			Assert.Contains("showStatus('O\\u0027Neil','True','Disconnected')", page);
+			Assert.Contains("<script>location.replace('/DeviceList.aspx');</script>", page);
 			Assert.True(Device.GetDevice("PC-04").Control);
 
-			page = Get("TaskControl.aspx?manage=0&devices=PC-01,nope&onStatusChange=showStatus&onDone=done()");
+			page = Get("TaskControl.aspx?manage=0&devices=PC-01,nope&onStatusChange=showStatus&onDone=%2FDeviceList.aspx");
 			Assert.Contains("showStatus('PC-01','False','Busy')", page);
-			Assert.DoesNotContain("<script>done();</script>", page);
+			Assert.DoesNotContain("location.replace", page);
 			Assert.False(Device.GetDevice("PC-01").Control);
 		}
 
@@ -110,10 +121,11 @@ namespace AdsWeb.Tests
 		{
 			Assert.Contains("onExternalCommand(\\'Devices$DeviceGrid\\', \\'Remote+Desktop\\')", Get("DeviceList.aspx"));
 			Device.Create("localhost", "this machine");
-			Assert.Contains("<script>done();</script>", Get("RunDeviceExternalCommand.aspx?command=Ping&devices=localhost&onDone=done()"));
-			Assert.Contains("showError('Command ping -c 1 -W 2 %Device.Name% failed with", Get("RunDeviceExternalCommand.aspx?command=Ping&devices=no-such-host.invalid&onDone=done()"));
-			Assert.Contains("runCommand('mstsc /v:10.0.0.12');", Get("RunDeviceExternalCommand.aspx?command=Remote+Desktop&devices=PC-02&onDone=done()"));
-			Assert.Contains("JobDetail.aspx?id=9", Get("RunDeviceExternalCommand.aspx?command=Install+Office&devices=PC-04&onDone=done()"));
+			Assert.Contains("<script>location.replace('/DeviceList.aspx');</script>", Get("RunDeviceExternalCommand.aspx?command=Ping&devices=localhost&onDone=%2FDeviceList.aspx"));
+			Assert.Contains("showError('Command ping -c 1 -W 2 %Device.Name% failed with", Get("RunDeviceExternalCommand.aspx?command=Ping&devices=no-such-host.invalid&onDone=%2FDeviceList.aspx"));
+			Assert.Contains("runCommand('mstsc /v:10.0.0.12');", Get("RunDeviceExternalCommand.aspx?command=Remote+Desktop&devices=PC-02&onDone=%2FDeviceList.aspx"));
+			Assert.Contains("JobDetail.aspx?id=9", Get("RunDeviceExternalCommand.aspx?command=Install+Office&devices=PC-04&onDone=%2FDeviceList.aspx"));
+			Assert.Contains("<a href=\"/DeviceList.aspx\">", Page);
 			Assert.Equal("office\\setup.cmd", Job.GetJob(9).Command);
 			Assert.Contains("Invalid external device command Reboot", Http.GetAsync("RunDeviceExternalCommand.aspx?command=Reboot&devices=PC-04").Result.Content.ReadAsStringAsync().Result);
 		}

@@ -50,6 +50,16 @@ namespace AdsWeb.Tests
 		}
 
 		[Fact]
+		public void ProgressBarsFollowTheEstimates()
+		{
+			ServiceVariable.Create(AdsSystem.ControllerService, "AdsWebCache", "<adsWeb><job command=\"inventory.cmd\">0</job><job command=\"half.cmd\">100,100</job></adsWeb>", false);
+			Assert.Contains("jobdetail.aspx?id=6", Get("RunningJobs.aspx"));
+			ulong id = (ulong)Set.GetSet("Lab").Execute("Half", "half.cmd", "", false, false);
+			StoreTest.Edit(Site.Store, "//Jobs[@JobID='" + id + "']", "StartTime", System.Management.ManagementDateTimeConverter.ToDmtfDateTime(System.DateTime.Now.AddSeconds(-50)));
+			Assert.Matches("WIDTH: 2[5-9]%", Get("RunningJobs.aspx"));
+		}
+
+		[Fact]
 		public void LargeFormPostIsServed()
 		{
 			HttpResponseMessage r = Http.PostAsync("help.aspx", new StringContent("a=" + new string('x', 20000), Encoding.ASCII, "application/x-www-form-urlencoded")).Result;

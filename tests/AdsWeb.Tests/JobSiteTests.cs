@@ -25,6 +25,7 @@ namespace AdsWeb.Tests
 			Get("JobList.aspx");
 			Assert.Equal("3", JobIds(PostBack("chkToplevelOnly", "on", "lstState", "Any", "DateRange1$lstDateRange", "Range",
 				"DateRange1$txtStartTime", "11 Dec 2026", "DateRange1$txtEndTime", "11 Dec 2026", "btnFind.x", "1", "btnFind.y", "1")));
+			Assert.Contains("Please enter the dates", PostBack("DateRange1$txtStartTime", "yesterday", "btnFind.x", "1", "btnFind.y", "1"));
 		}
 
 		[Fact]
@@ -32,6 +33,9 @@ namespace AdsWeb.Tests
 		{
 			Get("JobList.aspx");
 			PostBack("chkToplevelOnly", "on", "lstState", "Any");
+			Assert.Contains("Please enter the dates", PostBack("DateRange1$lstDateRange", "Range", "DateRange1$txtEndTime", "someday", "btnDelete.x", "1", "btnDelete.y", "1"));
+			Assert.Equal(8, JobCollection.Load("").Count);
+			PostBack("DateRange1$lstDateRange", "Any", "DateRange1$txtEndTime", "");
 			string page = PostBack("chkToplevelOnly", "on", "lstState", "Any", "btnDelete.x", "1", "btnDelete.y", "1");
 			Assert.Contains("3 jobs deleted.", page);
 			Assert.Equal("6", JobIds(page));

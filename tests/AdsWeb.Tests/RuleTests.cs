@@ -1,3 +1,5 @@
+using System;
+using System.Xml;
 using Microsoft.Ads;
 using Microsoft.AdsWeb;
 using Xunit;
@@ -17,6 +19,25 @@ namespace AdsWeb.Tests
 			Job j = new Job();
 			j.State = state;
 			Assert.Equal(expected, j.IsError());
+		}
+
+		static XmlElement Command(string filename, string arguments, string timeout)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<command runat=\"server\" logoutput=\"1\" wait=\"1\" abortOnError=\"1\" />");
+			doc.DocumentElement.SetAttribute("filename", filename);
+			doc.DocumentElement.SetAttribute("arguments", arguments);
+			doc.DocumentElement.SetAttribute("timeout", timeout);
+			return doc.DocumentElement;
+		}
+
+		[Fact]
+		public void ServerCommandsTakeTheDeviceAsOneArgumentDrainOutputAndTimeOut()
+		{
+			RunDeviceExternalCommand page = new RunDeviceExternalCommand();
+			Assert.True(page.DoCommandAtServer(Command("test", "%Device.Name% = \"Lab PC\"", "5000"), "Lab PC"));
+			Assert.True(page.DoCommandAtServer(Command("head", "-c 200000 /dev/zero", "5000"), "PC-01"));
+			Assert.Contains("timed out", Assert.ThrowsAny<Exception>(() => page.DoCommandAtServer(Command("sleep", "2", "100"), "PC-01")).Message);
 		}
 
 		[Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -76,6 +77,18 @@ namespace AdsWeb.Tests
 			Assert.Equal(Job.TargetTypeEnum.Set, Job.GetJob(11).TargetType);
 			Assert.Equal(2, Job.GetJob(11).Children.Count);
 			Assert.Equal("collect.cmd", Job.GetJob(9).Command);
+			Assert.Contains("&nbsp;R&amp;D lab&nbsp;", Get("StartJobWizard.aspx?sets=" + Uri.EscapeDataString("R&D lab")));
+		}
+
+		[Fact]
+		public void PickersHandTheNameToTheirPage()
+		{
+			JobTemplate.Create("O'Neil kit", "", "kit.cmd", "");
+			Set.Create("R&D lab", "");
+			string list = Get(Attr(Regex.Match(Get("DeviceDetails.aspx?device=PC-04"), "<iframe[^>]*>").Value, "src"));
+			Assert.Contains("onclick=\"window.parent.setJobTemplate(&#39;O\\u0027Neil kit&#39;);\"", list);
+			list = Get(Attr(Regex.Match(Get("JobTemplateDetails.aspx?new=1"), "<iframe[^>]*>").Value, "src"));
+			Assert.Contains("onclick=\"window.parent.setSetName(&#39;R&amp;D lab&#39;);\"", list);
 		}
 
 		[Fact]

@@ -149,7 +149,7 @@ namespace Microsoft.AdsWeb.Controls
 		public StringCollection SelectedDevices
 		{
 			// Builds the list from the checked row checkboxes on each call; the device name is
-			// read from the row's label, not from DataKeys.
+			// read from the row's label, where it is HTML-encoded, not from DataKeys.
 			get
 			{
 				StringCollection result = new StringCollection();
@@ -167,7 +167,7 @@ namespace Microsoft.AdsWeb.Controls
 
 					if(checkbox.Checked)
 					{
-						result.Add(lblname.Text);
+						result.Add(HttpUtility.HtmlDecode(lblname.Text));
 					}
 				}
 				

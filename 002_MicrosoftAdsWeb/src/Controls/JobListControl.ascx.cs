@@ -96,9 +96,9 @@ namespace Microsoft.AdsWeb.Controls
 				// Tag holds the nesting depth, which later sets the indent width of the row.
 				child.Tag = level;
 				result.Add(child);
-				// Under Errors the test is on the parent j, so children of an error job are all
-				// listed but only expanded further when that parent is in error.
-				if( (DisplayLevel == DisplayLevelValue.All) ||  ( j.IsError() && (DisplayLevel == DisplayLevelValue.Errors) ) )
+				// Under Errors the children of an error job are all listed, and each is expanded
+				// further when it is in error itself.
+				if( (DisplayLevel == DisplayLevelValue.All) ||  ( child.IsError() && (DisplayLevel == DisplayLevelValue.Errors) ) )
 				{
 					AddChildren(result, child, level+1);
 				}

@@ -37,7 +37,8 @@ function selectedDevices(gridId) {
 	return names.join(",");
 }
 
-function doneUrl() { return encodeURIComponent("location.replace('" + location.href.replace(/'/g, "\\'") + "')"); }
+// The page that TaskControl and RunDeviceExternalCommand go back to when done.
+function doneUrl() { return encodeURIComponent(location.pathname + location.search); }
 
 function onManage(gridId, manage) {
 	var devices = selectedDevices(gridId);
