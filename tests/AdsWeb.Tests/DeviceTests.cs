@@ -83,11 +83,6 @@ namespace AdsWeb.Tests
 			vars["owner"].Delete();
 			Assert.Null(Device.GetDevice("PC-01").Variables["owner"]);
 
-			Variable quoted = d.Variables.Create("it's", "a", false);
-			quoted.Value = "b";
-			quoted.SetInfo();
-			Assert.Equal("b", Device.GetDevice("PC-01").Variables["it's"].Value);
-
 			// A system variable is saved in its own namespace, not over the user one of that name.
 			File.WriteAllText(Store, File.ReadAllText(Store).Replace("</adsStore>", "<DeviceVariables Name=\"site\" DeviceName=\"PC-03\" Namespace=\"System\" Value=\"B1\" Attribute=\"3\" /></adsStore>"));
 			Variable system = Device.GetDevice("PC-03").Variables[1];

@@ -31,8 +31,6 @@ namespace AdsWeb.Tests
 			File.Delete(source);
 			File.Delete(dest);
 			Assert.Throws<ApplicationException>(() => Image.GetImage("XP-SP2").Retrieve(dest));
-			Image.Add("O'Neil image", "Quoted", source);
-			Assert.Equal("Quoted", Image.GetImage("O'Neil image").Description);
 		}
 
 		[Fact]

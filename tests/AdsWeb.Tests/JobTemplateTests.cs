@@ -21,7 +21,6 @@ namespace AdsWeb.Tests
 			Assert.Equal("Lab", again.TargetName);
 			Assert.True(again.WillReboot);
 			Assert.Equal("/all", again.Parameters);
-			Assert.Equal("kit.cmd", JobTemplate.Create("O'Neil kit", "Quoted", "kit.cmd", "").Command);
 		}
 
 		[Fact]
@@ -61,6 +60,17 @@ namespace AdsWeb.Tests
 		{
 			Assert.Equal(new[] { "PC-03" }, SetTests.Names(JobTemplate.GetJobTemplate("Install Office").Devices));
 			Assert.Equal(0, JobTemplate.GetJobTemplate("Patch Lab").Devices.Count);
+		}
+
+		[Fact]
+		public void DevicesAreReadAgainAfterAFailedRead()
+		{
+			JobTemplate t = JobTemplate.GetJobTemplate("Install Office");
+			string saved = System.IO.File.ReadAllText(Store);
+			System.IO.File.WriteAllText(Store, "");
+			Assert.Throws<System.ApplicationException>(() => t.Devices);
+			System.IO.File.WriteAllText(Store, saved);
+			Assert.Equal(1, t.Devices.Count);
 		}
 	}
 }

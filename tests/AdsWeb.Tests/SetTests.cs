@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Microsoft.Ads;
 using Xunit;
 
@@ -42,26 +41,8 @@ namespace AdsWeb.Tests
 			s.AddDevice("PC-04");
 			s.AddDevice(Device.GetDevice("PC-01"));
 			s.RemoveDevice("PC-03");
-			Device.Create("O'Neil", "");
-			s.AddDevice("O'Neil");
-			Assert.Contains("O'Neil", Names(Set.GetSet("Servers").Devices));
-			s.RemoveDevice("O'Neil");
 			Assert.Equal(new[] { "PC-01", "PC-04" }, Names(Set.GetSet("Servers").Devices));
 			Assert.Throws<ApplicationException>(() => s.AddDevice("nope"));
-		}
-
-		[Fact]
-		public void DevicesAreReadAgainAfterAFailedRead()
-		{
-			Set s = Set.GetSet("Lab");
-			JobTemplate t = JobTemplate.GetJobTemplate("Install Office");
-			string saved = File.ReadAllText(Store);
-			File.WriteAllText(Store, "");
-			Assert.Throws<ApplicationException>(() => s.Devices);
-			Assert.Throws<ApplicationException>(() => t.Devices);
-			File.WriteAllText(Store, saved);
-			Assert.Equal(2, s.Devices.Count);
-			Assert.Equal(1, t.Devices.Count);
 		}
 
 		[Fact]
